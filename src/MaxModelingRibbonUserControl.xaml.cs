@@ -299,6 +299,10 @@ namespace MaxWpfContent
             AppThemeChange.NotificationRaised += AppThemeChange_NotificationRaised;
         }
 
+        private void PreAppThemeChange_NotificationRaised(object sender, ManagedServices.MaxNotificationEventArgs e)
+        {
+        }
+
         private void AppThemeChange_NotificationRaised(object sender, ManagedServices.MaxNotificationEventArgs e)
         {
         }

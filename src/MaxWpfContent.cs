@@ -161,7 +161,7 @@ namespace MaxWpfContent
 				}
 				else
 				{
-					AppSDK.AcceleratorsEnabled();
+					AppSDK.EnableAccelerators();
 				}
 			}
 		}
@@ -360,6 +360,12 @@ namespace MaxWpfContent
 			// HandleFrameClosed clears FloatingWindow, so a later Execute does not close a frame
 			// that is already gone.
 			FloatingWindow.FrameClosed += HandleFrameClosed;
+			// Placed at the cursor once loaded, and faded out as the cursor moves away.
+			FloatingWindow.Loaded += new FloatingRibbonFrameManager(FloatingWindow).HandleRibbonPanelFrameAutoPositionOnLoaded;
+			DispatcherTimer fadingTimer = new DispatcherTimer { Tag = FloatingWindow };
+			fadingTimer.Tick += WindowFadingController.HandleTick;
+			FloatingWindow.Closed += (sender, e) => fadingTimer.Stop();
+			fadingTimer.Start();
 			FloatingWindow.ShowPanels(ribbon.FindActionItemPanel(PanelIndex));
 		}
 

@@ -241,35 +241,6 @@ namespace MaxWpfContent
         }
 
         /// <summary>
-        /// Deletes the specified leaf node.
-        /// </summary>
-        /// <param name="nodeToDelete"></param>
-        private void DeleteLeafNode(ViewModelNode nodeToDelete)
-        {
-            // Root nodes, which have no parent, are never deleted.
-            if (nodeToDelete.Parent == null)
-            {
-                return;
-            }
-            RibbonViewModel ourViewModel = DataContext as RibbonViewModel;
-
-            //Early termination case
-            if (ourViewModel == null)
-            {
-                return;
-            }
-            // Reverse bindings are cleared before the node is removed, while the node still refers
-            // to its source item.
-            RibbonUtilities.ClearReverseBindings(nodeToDelete.SourceItem, ((MaxRibbonControl)ourViewModel.RibbonControl).ReverseBindingStorage);
-            ourViewModel.RemoveItem(nodeToDelete);
-        }
-
-        private void HandleApply(object sender, RoutedEventArgs e)
-        {
-            SaveRibbonToDefaults((MaxRibbonControl)ComponentManager.Ribbon);
-        }
-
-        /// <summary>
         /// Apply will force the ribbon to rebuild replacing our 'clone' with the actual items.
         /// This causes any selection to be lost as well as causing the ribbon to loose focus.
         /// 
@@ -322,26 +293,6 @@ namespace MaxWpfContent
         private bool IsViewModelDirty()
         {
             return ViewModel != null && ViewModel.IsDirty;
-        }
-
-        private void PromptForSave()
-        {
-            MaxRibbonControl ribbonControl = ViewModel == null ? null : (MaxRibbonControl)ViewModel.RibbonControl;
-
-            // When the view model is null, IsViewModelDirty is false, so ribbonControl is never
-            // dereferenced while null.
-            if (IsViewModelDirty() && ribbonControl.SaveOnUnload)
-            {
-                MessageBoxResult doSaveRes =
-                    MessageBox.Show(
-                        FindResource("OnCloseDialogMessage").ToString(),
-                        FindResource("OnCloseDialogTitle").ToString(),
-                        MessageBoxButton.YesNo, MessageBoxImage.Question);
-                if (MessageBoxResult.Yes == doSaveRes)
-                {
-                    SaveRibbonToDefaults(ribbonControl);
-                }
-            }
         }
 
         private void HandleWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)

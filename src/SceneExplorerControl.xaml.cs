@@ -218,6 +218,7 @@ namespace MaxWpfContent {
 			{
 				vm.TreeListColumn = null;
 			}
+			Columns.Clear();
 
 			foreach (TreeListColumn c in TreeList.Columns
 				.OfType<TreeListColumn>().Where(c => c.OptionsColumn.ShowInCustomizationForm))

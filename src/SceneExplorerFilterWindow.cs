@@ -45,6 +45,7 @@ namespace MaxWpfContent
             ObjectTypeCollection = ObjectTypeProperty.GetRegisteredObjectTypeCollection().OrderBy(t => t.ObjectTypeName).ToArray();
             ShadowTypeCollection = ExtendedEnum<ManagedShadowType>.Values.Select(t => t.UnderlyingValue).ToArray();
             Loaded += HandleLoaded;
+            Unloaded += HandleUnloaded;
             // Handlers and collections are set before InitializeComponent so that bindings created
             // while parsing the XAML already find them.
             InitializeComponent();
@@ -167,7 +168,7 @@ namespace MaxWpfContent
         {
             // Properties must contain the name property, or First throws; every new condition
             // starts as a name "contains" test with an empty string.
-            PropertyDescriptor property = Properties.First(p => p.Name == NameProperty.GetName());
+            PropertyDescriptor property = Properties.First(p => p.Name == SceneExplorer.NameProperty.GetName());
             ConditionFilterItem result = new ConditionFilterItem()
             {
                 Property = property,

@@ -1,113 +1,163 @@
-using ManagedServices;
+using System.Linq;
 using Autodesk.Windows;
+using ManagedServices;
+using WPFCustomControls;
 using System.Windows.Controls;
-using System.Windows;
 
 namespace MaxWpfContent
 {
+    /// <summary>
+    /// This is the action for toggling the modeling ribbon.
+    /// </summary>
     public class ShowHideRibbonCommand : RibbonActionController
     {
+        #region Private Fields
         /// <summary>
-        /// Single shared instance; the constructor is private, so callers go through
-        /// GetInstanceOfAction.
+        /// Static, this holds onto the instance for this ribbon action command.
+        /// There is no point in having multiple instances of this action command.
         /// </summary>
-        private static readonly ShowHideRibbonCommand sInstance = new ShowHideRibbonCommand();
+        static readonly ShowHideRibbonCommand sInstance = new ShowHideRibbonCommand();
 
-        #region Retrieve Instance
-        private ShowHideRibbonCommand() 
-        { 
-        }
-
-        public static ShowHideRibbonCommand GetInstanceOfAction()
-        {
-			return sInstance; 
-         }
-
+        /// <summary>
+        /// If the user explicitly changed the horizontal/vertical orientation setting
+        /// this stores their setting.
+        /// </summary>
+        Orientation mLastOrientation = RibbonConfigurationHelper.GetCurrentRibbonOrientationSetting();
         #endregion
 
-        #region Orientation
+        #region Constructor(s)
         /// <summary>
-        /// Read from the stored setting once, when the singleton is created.
+        /// Constructor, this creates a new instance of this action command.
+        /// Note, this command is private and needs to be accessed via the GetInstanceOfAction method.
         /// </summary>
-        private Orientation mLastOrientation = RibbonConfigurationHelper.GetCurrentRibbonOrientationSetting();
+        private ShowHideRibbonCommand()
+        {}
+        #endregion
 
+        #region Public Methods
+        /// <summary>
+        /// Method, this method is responsible for getting an instance object for this action command.
+        /// </summary>
+        /// <returns>This method returns an instance object for this action command.</returns>
+        public static ShowHideRibbonCommand GetInstanceOfAction()
+        {
+            // The one shared instance. The constructor is private, so the remembered orientation
+            // lives in a single place.
+            return sInstance;
+        }
+        /// <summary>
+        /// Property, this specifies the last ribbon orientation selected by the user.
+        /// </summary>
         public Orientation LastRibbonOrientation
         {
             get { return mLastOrientation; }
-            //once the ribbon is first shown, guarantee that the next time the show is called the orientation is chosen automatically
-            set 
-            { 
-                // An unchanged value is ignored so the setting is not written again.
-                if (value == mLastOrientation) return;
+            set
+            {
+                // Unchanged values return early, so the setting is only written when the
+                // orientation really changes.
+                if (value == mLastOrientation)
+                    return;
+
+                // save to properties
                 mLastOrientation = value;
+                // Persisted through the helper. The field initializer reads it back when the
+                // instance is created.
                 RibbonConfigurationHelper.SetCurrentRibbonOrientationSetting(value);
             }
         }
-
+        /// <summary>
+        /// Method, this method is responsible for resetting the orientation back to the 
+        /// rules specified in the ui-config.
+        /// </summary>
         public void ResetOrientation()
         {
+            // reset orientation to be like the ui-config file
             RibbonConfigurationHelper.ResetOrientation();
-            // Re-read after the reset so the cached value matches the stored setting.
+
+            // add the current value to restore it next login
             mLastOrientation = RibbonConfigurationHelper.GetCurrentRibbonOrientationSetting();
         }
-
-        #endregion
-
-        #region Ribbon Construction
+        /// <summary>
+        /// Method, this method is responsible for destroying the current ribbon.
+        /// We do this specifically during shutdown with 3rd party plugins. They
+        /// know they saved their configuration and we don't want to save ours here.
+        /// </summary>
         public void DestroyCurrentRibbon()
         {
-            MaxRibbonControl control = Autodesk.Windows.ComponentManager.Ribbon as MaxRibbonControl;
-            if (control == null) return;
+            // make sure there is nothing to do
+            MaxRibbonControl ribbon = ComponentManager.Ribbon as MaxRibbonControl;
+            // Only a MaxRibbonControl carries the save and main-ribbon flags. Any other ribbon, or
+            // no ribbon, is left alone.
+            if (ribbon == null)
+                return;
 
-            // The ribbon being destroyed must not save itself on unload or stay the main ribbon.
-            control.SaveOnUnload = false;
-            control.IsMainRibbon = false;
-            MaxBaseRibbonUserControlBuilder reloader = MaxRibbonUserControlBuilder.GetInstanceOfAction();
-            if (reloader == null) return;
+            // stop Max from calling ComponentManager.SaveRibbonConfig
+            ribbon.SaveOnUnload = false;
+            // Both flags are cleared before any Execute below, so closing the ribbon here does not
+            // write its configuration.
+            ribbon.IsMainRibbon = false;
 
-            // A hidden but built ribbon is first brought up by Execute, so the call made with
-            // DestroyOnClose set closes and destroys it. Hidden with nothing built means there is
-            // nothing to destroy.
-            if (reloader.LastContentCreated != null && !IsShowing())
+            // get the creator
+            MaxBaseRibbonUserControlBuilder result = MaxRibbonUserControlBuilder.GetInstanceOfAction();
+            if(result == null)
+                return;
+
+            // force-destroy the root ribbon control
+            if (result.LastContentCreated != null && IsShowing() == false)
             {
+                // Execute toggles the ribbon. When content exists but is hidden, this call shows
+                // it, so the toggle below can close it with DestroyOnClose set.
                 Execute(null);
             }
-            else if (reloader.LastContentCreated == null && !IsShowing())
+            else if (result.LastContentCreated == null && IsShowing() == false)
             {
+                // Hidden with no content created: there is nothing to destroy.
                 return;
-            } 
-
+            }
             try
             {
-                reloader.DestroyOnClose = true;
+                // DestroyOnClose is set only around this one toggle. The finally block clears it
+                // even if Execute throws, so later ordinary hides keep the content.
+                result.DestroyOnClose = true;
                 Execute(null);
             }
             finally
             {
-                // Reset in finally so later hides do not also destroy the ribbon.
-                reloader.DestroyOnClose = false;
-            }            
+                result.DestroyOnClose = false;
+            }
         }
 
-        #endregion
-
-        #region ActionItem Methods
+        /// <summary>
+        /// This method returns a value indicating whether or not this command can execute. This value 
+        /// can be evaluated at any time based on anyone's specifications or we can also specify an 
+        /// event in the ICuiActionHandler to evaluate this command's state.
+        /// </summary>
+        /// <param name="parameter">The parameter for this action instance can be any object.</param>
+        /// <returns>The method returns a value indicating whether or not this command can execute.</returns>
         public override bool CanExecute(object parameter)
         {
-            // The launch action items are resolved on every query; Execute goes through
-            // CanExecute, so RibbonAction is resolved before use.
+            // Resolved on every call, so the command follows the ribbon action even if that action
+            // is registered after this instance was created.
             ResolveRibbonLaunchActionItems();
             return RibbonAction != null;
         }
-
+        /// <summary>
+        /// This method performs the task for this command.
+        /// </summary>
+        /// <param name="parameter">The parameter for this action instance can be any object.</param>
         public override void Execute(object parameter)
         {
-
-            if (!CanExecute(parameter)) return;
-
-            RibbonAction.Execute();
+            // Goes through CanExecute so RibbonAction is resolved first; a missing ribbon action
+            // makes this a no-op.
+            if (CanExecute(parameter))
+                RibbonAction.Execute();
         }
+        #endregion
 
+        #region Public Properties
+        /// <summary>
+        /// Property, this returns the action text for this action item.
+        /// </summary>
         public override string ActionText
         {
             get
@@ -115,7 +165,9 @@ namespace MaxWpfContent
                 return MaxWpfContentResources.Resources["LaunchModelingRibbonActionName"].ToString();
             }
         }
-
+        /// <summary>
+        /// Property, this returns the category for this action item.
+        /// </summary>
         public override string Category
         {
             get
@@ -123,15 +175,20 @@ namespace MaxWpfContent
                 return MaxWpfContentResources.Resources["RibbonCategoryName"].ToString();
             }
         }
-
+        /// <summary>
+        /// Property, this returns the InternalActionText for this action item.
+        /// </summary>
         public override string InternalActionText
         {
             get
             {
+                // Unlocalized data name; unlike ActionText it does not come from resources.
                 return "Carbon Modeling Tools...";
             }
         }
-
+        /// <summary>
+        /// Property, this returns the InternalCategory for this action item.
+        /// </summary>
         public override string InternalCategory
         {
             get
@@ -139,14 +196,27 @@ namespace MaxWpfContent
                 return MaxModelingRibbonUserControl.InternalRibbonCategoryName;
             }
         }
-
+        /// <summary>
+        /// Returns a value indicating whether or not the wrapped ribbon action
+        /// is showing. If the wrapped ribbon action does not exist false is returned.
+        /// No need to do a null check first.
+        /// </summary>
+        /// <returns>Returns true if the ribbon is showing, false if not or
+        /// if the ribbon is not registered or does not exist.</returns>
         public bool IsShowing()
         {
-            // Resolved only when still missing; with no action the ribbon counts as not showing.
+            // Resolves only while no action has been found yet, unlike CanExecute, which resolves
+            // every time.
             if (RibbonAction == null)
+            {
                 ResolveRibbonLaunchActionItems();
+            }
+
             return RibbonAction != null && RibbonAction.IsChecked();
         }
+        /// <summary>
+        /// Property, this returns true if this action is checked.
+        /// </summary>
         public override bool IsChecked
         {
             get
@@ -155,6 +225,9 @@ namespace MaxWpfContent
             }
         }
 
+        /// <summary>
+        /// Property, this returns the action text for this action item.
+        /// </summary>
         public override string ButtonText
         {
             get
@@ -162,7 +235,9 @@ namespace MaxWpfContent
                 return ActionText;
             }
         }
-
+        /// <summary>
+        /// Property, this returns the action text for this action item.
+        /// </summary>
         public override string MenuText
         {
             get
@@ -170,6 +245,7 @@ namespace MaxWpfContent
                 return ActionText;
             }
         }
+
         #endregion
     }
 }

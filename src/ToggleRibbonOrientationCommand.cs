@@ -1,23 +1,42 @@
-using System.Windows.Controls;
+using ManagedServices;
+using WPFCustomControls;
 using Autodesk.Windows;
 
 namespace MaxWpfContent
 {
+    /// <summary>
+    /// This is the action for toggling the Ribbon's orientation.
+    /// </summary>
     public class ToggleRibbonOrientationCommand : RibbonActionController
     {
-
-        #region Action Command Implementation
+        #region Protected Methods
+        /// <summary>
+        /// This method returns a value indicating whether or not this command can execute. This value 
+        /// can be evaluated at any time based on anyone's specifications or we can also specify an 
+        /// event in the ICuiActionHandler to evaluate this command's state.
+        /// </summary>
+        /// <param name="parameter">The parameter for this action instance can be any object.</param>
+        /// <returns>The method returns a value indicating whether or not this command can execute.</returns>
         public override bool CanExecute(object parameter)
         {
-            // This action command is intended to not be visible to the user.
+            // Always false, whatever the parameter or ribbon state. Execute below also does
+            // nothing, so this command only supplies its texts.
             return false;
         }
-
+        /// <summary>
+        /// This method is responsible for executing the action.
+        /// </summary>
+        /// <param name="parameter">The parameter for this action instance can be any object.</param>
         public override void Execute(object parameter)
         {
-            // noop as per Can execute
+            return;
         }
+        #endregion
 
+        #region Public Properties
+        /// <summary>
+        /// Property, this returns the action text for this action item.
+        /// </summary>
         public override string ActionText
         {
             get
@@ -25,7 +44,9 @@ namespace MaxWpfContent
                 return MaxWpfContentResources.Resources["ToggleRibbonOrientationActionName"].ToString();
             }
         }
-
+        /// <summary>
+        /// Property, this returns the category for this action item.
+        /// </summary>
         public override string Category
         {
             get
@@ -33,16 +54,21 @@ namespace MaxWpfContent
                 return MaxWpfContentResources.Resources["RibbonCategoryName"].ToString();
             }
         }
-
+        /// <summary>
+        /// Property, this returns the InternalActionText for this action item.
+        /// </summary>
         public override string InternalActionText
         {
             get
             {
-                // Fixed English text, unlike the localized ActionText.
+                // Unlocalized data name, distinct from the resource-based ActionText shown to
+                // users.
                 return "Toggle Modeling Ribbon Orientation";
             }
         }
-
+        /// <summary>
+        /// Property, this returns the InternalCategory for this action item.
+        /// </summary>
         public override string InternalCategory
         {
             get
@@ -51,6 +77,9 @@ namespace MaxWpfContent
             }
         }
 
+        /// <summary>
+        /// Property, this returns the action text for this action item.
+        /// </summary>
         public override string ButtonText
         {
             get
@@ -58,30 +87,34 @@ namespace MaxWpfContent
                 return ActionText;
             }
         }
-
+        /// <summary>
+        /// Property, this returns the action text for this action item.
+        /// </summary>
         public override string MenuText
         {
             get
             {
-                RibbonControl control = null;
-                // With no ribbon, or any orientation other than horizontal, the menu offers
-                // horizontal. Only a horizontal ribbon offers vertical.
-                if ((control = Autodesk.Windows.ComponentManager.Ribbon) == null)
+                // when there isn't a ribbon always default to displaying that they
+                // want to switch to a horizontal ribbon
+                if (ComponentManager.Ribbon == null)
+                {
+                    // With no ribbon there is no current orientation, so the horizontal wording is
+                    // the default.
                     return MaxWpfContentResources.Resources["ToggleToHorizontalMenuText"].ToString();
+                }
+                // display the option to convert the current ribbon to the opposite state
+                else if (ComponentManager.Ribbon.RibbonOrientation != System.Windows.Controls.Orientation.Horizontal)
+                {
+                    // Any orientation other than Horizontal offers the switch to horizontal.
+                    return MaxWpfContentResources.Resources["ToggleToHorizontalMenuText"].ToString();
+                }
                 else
                 {
-                    if (control.RibbonOrientation != Orientation.Horizontal)
-                    {
-                        return MaxWpfContentResources.Resources["ToggleToHorizontalMenuText"].ToString();
-                    }
-                    else
-                    {
-                        return MaxWpfContentResources.Resources["ToggleToVerticalMenuText"].ToString();
-                    }
+                    // A horizontal ribbon offers the opposite switch, to vertical.
+                    return MaxWpfContentResources.Resources["ToggleToVerticalMenuText"].ToString();
                 }
             }
         }
-
         #endregion
     }
 }

@@ -257,6 +257,18 @@ namespace MaxWpfContent
         }
 
         /// <summary>
+        /// A cancellable worker, since a new find cancels the one still running.
+        /// </summary>
+        private BackgroundWorker CreateBackgroundWorker()
+        {
+            var worker = new BackgroundWorker();
+            worker.WorkerSupportsCancellation = true;
+            worker.DoWork += DoFindWork;
+            worker.RunWorkerCompleted += FindWorkCompleted;
+            return worker;
+        }
+
+        /// <summary>
         /// Runs on the worker thread; the result is published only when the iteration was not
         /// cancelled.
         /// </summary>

@@ -1,216 +1,285 @@
-using CoreManagedUiControls.MaxDialogs.Workspaces;
-using ManagedServices;
 using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Interop;
-using UiViewModels.Actions;
-using MaxWpfContent.WorkspaceCommands;
-using System.Windows.Controls;
-using WPFCustomControls;
-using UiViewModels.Workspaces;
-using WPFCustomControls.Customization;
+using ManagedServices;
 using ManagedServices.Workspaces;
+using MaxWpfContent.WorkspaceCommands;
+using UiViewModels;
+using UiViewModels.Actions;
+using UiViewModels.Workspaces;
+using WPFCustomControls;
 
 namespace MaxWpfContent
 {
     /// <summary>
-    /// WorkspaceManagerCommand is the action command for Showing the Workspace Manager Ui and Managing the Workspaces.
+    /// This is the action for showing Max's workspace manager dialog
     /// </summary>
     public class WorkspaceManagerCommand : CuiActionCommandAdapter
     {
+        #region Private Fields
         /// <summary>
-        /// Single shared instance, so the Dialog property below allows only one manager window at a
-        /// time.
+        /// Static, this holds onto the instance for this action command.
+        /// There is no point in having multiple instances of this action command.
         /// </summary>
-        private static readonly WorkspaceManagerCommand sInstance = new WorkspaceManagerCommand();
-
-        #region CuiActionCommandAdapter Implementation
+        static readonly WorkspaceManagerCommand sInstance = new WorkspaceManagerCommand();
 
         /// <summary>
-        /// Gets the localized text used by the action command display.
+        /// This listens for notification when that the workspace collection has changed.
+        /// </summary>
+        MaxNotificationListener mWorkspaceCollectionListener;
+        /// <summary>
+        /// This listens for notification when the active workspace has changed.
+        /// </summary>
+        MaxNotificationListener mWorkspaceChangeListener;
+        #endregion
+
+        #region Public Properties
+        /// <summary>
+        /// This method returns the name of the action for this command.
         /// </summary>
         public override string ActionText
         {
-            get { return MaxWpfContentResources.Resources["WorkspaceManagerActionName"] as string; }
+            get
+            {
+                return (string)MaxWpfContentResources.Resources["WorkspaceManagerActionName"];
+            }
         }
 
         /// <summary>
-        /// Gets the localized text used to categorize the action command.
+        /// This method returns the category this action is found within for this command.
         /// </summary>
         public override string Category
         {
-            get { return MaxWpfContentResources.Resources["WorkspaceCategoryName"] as string; }
+            get
+            {
+                return (string)MaxWpfContentResources.Resources["WorkspaceCategoryName"];
+            }
         }
+        #endregion
 
-
+        #region Public Methods
         /// <summary>
-        /// Executes the workspace manager command.
+        /// This method is called when this action is to be executed.
         /// </summary>
+        /// <param name="parameter">The parameters for this action are been specified.</param>
         public override void Execute(object parameter)
         {
-            // A manager window is already open; the existing window is left as it is.
-            if (Dialog != null) return;
+            // Only one manager dialog exists at a time. Dialog is cleared in the Closed handler,
+            // which makes CanExecute true again.
+            if (Dialog != null)
+                return;
 
-            Window window = new Window()
-            {
-                Title = MaxWpfContentResources.Resources["ManagedWorkspacesDialogTitle"] as string
-            };
-            // Assigned before setup so CanExecute reports false from here on.
-            Dialog = window;
-            // Only the first opening uses these defaults (centered, 570 by 600). Later openings
-            // reuse the static memento and its last bounds.
-            if (Memento == null)
+            Window dialog = new Window { Title = (string)MaxWpfContentResources.Resources["ManagedWorkspacesDialogTitle"] };
+            Dialog = dialog;
+            // Memento is static, so the first dialog opens centred at 570 x 600 and later dialogs
+            // reuse the same memento.
+            if(Memento == null)
             {
                 Memento = new WindowBoundsMemento();
-                window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                window.Width = 570;
-                window.Height = 600;
+                dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                dialog.Width = 570;
+                dialog.Height = 600;
             }
             Memento.ManageWindow(Dialog);
-            // Minimum sizes apply on every opening, including bounds restored by the memento.
-            window.MinWidth = 570;
-            window.MinHeight = 480;
+            // Minimum size is set on every open. The 480 minimum height is below the 600 default
+            // height.
+            dialog.MinWidth = 570;
+            dialog.MinHeight = 480;
 
-            WindowInteropHelper interopHelper = new WindowInteropHelper(Dialog);
-            // The owner is a native window handle, so it is set through WindowInteropHelper rather
-            // than Window.Owner.
-            interopHelper.Owner = AppSDK.GetMaxHWND();
+            WindowInteropHelper help = new WindowInteropHelper (Dialog);
+            // Owning the dialog by the main application window keeps it above that window and
+            // minimizes it along with it.
+            help.Owner = AppSDK.GetMaxHWND();
 
-            WorkspaceManager workspaceManager = new WorkspaceManager();
-            workspaceManager.ProcessSaveAsNewCommand = new MaxWpfContent.WorkspaceCommands.ProcessSaveAsNewCommand();
-            UserControl control = CreateControl();
-            // The bindings made in CreateControl have no Source and resolve against this
-            // DataContext.
-            control.DataContext = workspaceManager;
-            Dialog.Content = control;
+            WorkspaceManager viewModel = new WorkspaceManager();                                                    
+            // Handler for the save-as-new step; the control reaches it through the
+            // ProcessSaveAsNewCommand binding made in CreateControl.
+            viewModel.ProcessSaveAsNewCommand = new ProcessSaveAsNewCommand();                                      
+            UserControl userControl = CreateControl ();                                                          
+            userControl.DataContext = viewModel;                                                                 
+            Dialog.Content = userControl;                                                                        
+            // Configured with this view model; the listeners below ask it to reparse workspaces.
+            SynchObject = new WorkspaceSynch();                                                                     
+            SynchObject.Configure(viewModel);
+            dialog.Closed += HandleWorkspaceManagementDialogClosed;
 
-            SynchObject = new WorkspaceSynch();
-            SynchObject.Configure(workspaceManager);
-
-            window.Closed += HandleWorkspaceManagementDialogClosed;
-            // Both workspace notifications reparse the workspaces through the same handler.
-            WorkspaceCollectionListener = new MaxNotificationListener(MaxNotificationCodes.PostWorkspaceCollectionChanged);
+            // Both the collection and the active-workspace notifications go to the same handler,
+            // which reparses the workspace list.
+            WorkspaceCollectionListener =
+                new MaxNotificationListener(MaxNotificationCodes.PostWorkspaceCollectionChanged);
             WorkspaceCollectionListener.NotificationRaised += Listener_NotificationRaised;
-            WorkspaceChangeListener = new MaxNotificationListener(MaxNotificationCodes.PostWorkspaceChanged);
+            WorkspaceChangeListener =
+                new MaxNotificationListener(MaxNotificationCodes.PostWorkspaceChanged);
             WorkspaceChangeListener.NotificationRaised += Listener_NotificationRaised;
-            AppSDK.ConfigureWindowForMax(window, true);
-            window.Resources.MergedDictionaries.Add(MaxColorManager.Instance.UiThemeManager.Resources);
-            // Modeless, so Execute returns at once and the Closed handler does the cleanup.
-            window.Show();
+            AppSDK.ConfigureWindowForMax(dialog, true);
+            dialog.Resources.MergedDictionaries.Add(MaxColorManager.Instance.UiThemeManager.Resources);
+            // Show, not ShowDialog: the dialog is modeless and Execute returns at once.
+            dialog.Show();
         }
 
         private UserControl CreateControl()
         {
-            WorkspaceManagement management = new WorkspaceManagement();
-            Binding binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.WorkspacesPropertyName);
-            management.SetBinding(WorkspaceManagement.WorkspacesProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.CurrentActiveWorkspacePropertyName);
-            // Only the active workspace binds two-way, so a choice made in the control writes back
-            // to the manager; the other bindings only read.
-            binding.Mode = BindingMode.TwoWay;
-            management.SetBinding(WorkspaceManagement.CurrentActiveWorkspaceProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.SaveAsNewCommandPropertyName);
-            management.SetBinding(WorkspaceManagement.SaveAsNewCommandProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.SaveAsDefaultCommandPropertyName);
-            management.SetBinding(WorkspaceManagement.SaveAsDefaultCommandProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.RestoreToDefaultCommandPropertyName);
-            management.SetBinding(WorkspaceManagement.ResetToDefaultsCommandProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.BrowseEntryScriptCommandPropertyName);
-            management.SetBinding(WorkspaceManagement.BrowseEntryScriptCommandProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.BrowseExitScriptCommandPropertyName);
-            management.SetBinding(WorkspaceManagement.BrowseExitScriptCommandProperty, binding);
-
-            binding = new Binding(UiViewModels.Workspaces.WorkspaceManager.ProcessSaveAsNewCommandPropertyName);
-            management.SetBinding(WorkspaceManagement.ProcessSaveAsNewCommandProperty, binding);
-
-            return management;
+            CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement control =
+                new CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement();
+            // Each binding names a WorkspaceManager property on the DataContext set in Execute,
+            // through the name constants.
+            Binding b = new Binding(WorkspaceManager.WorkspacesPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.WorkspacesProperty, b);
+            // Two-way, so choosing a workspace in the control writes back to the view model's
+            // CurrentActiveWorkspace.
+            b = new Binding(WorkspaceManager.CurrentActiveWorkspacePropertyName);
+            b.Mode = BindingMode.TwoWay;
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.CurrentActiveWorkspaceProperty, b);
+            b = new Binding(WorkspaceManager.SaveAsNewCommandPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.SaveAsNewCommandProperty, b);
+            b = new Binding(WorkspaceManager.SaveAsDefaultCommandPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.SaveAsDefaultCommandProperty, b);
+            b = new Binding(WorkspaceManager.RestoreToDefaultCommandPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.ResetToDefaultsCommandProperty, b);
+            b = new Binding(WorkspaceManager.BrowseEntryScriptCommandPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.BrowseEntryScriptCommandProperty, b);
+            b = new Binding(WorkspaceManager.BrowseExitScriptCommandPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.BrowseExitScriptCommandProperty, b);
+            b = new Binding(WorkspaceManager.ProcessSaveAsNewCommandPropertyName);
+            control.SetBinding(CoreManagedUiControls.MaxDialogs.Workspaces.WorkspaceManagement.ProcessSaveAsNewCommandProperty, b);
+            return control;
         }
 
-        private Window Dialog { get; set; }
+        /// <summary>
+        /// This method returns a value indicating whether or not this command can execute. This value 
+        /// can be evaluated at any time based on anyone's specifications or we can also specify an 
+        /// event in the ICuiActionHandler to evaluate this command's state.
+        /// </summary>
+        /// <param name="parameter">The parameter for this action instance can be any object.</param>
+        /// <returns>The method returns a value indicating whether or not this command can execute.</returns>
+        public override bool CanExecute(object parameter)
+        {
+            // False while the dialog is open, matching the early return in Execute.
+            return Dialog == null;
+        }
 
+        /// <summary>
+        /// Method, this returns the singleton instance object for this action item.
+        /// </summary>
+        /// <returns>This method returns the singleton instance for this action object.</returns>
+        public static WorkspaceManagerCommand GetInstanceOfAction()
+        {
+            return sInstance;
+        }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// This is the dialog instance.
+        /// </summary>
+        private Window Dialog
+        {
+            get;
+            set;
+        }
         private void Listener_NotificationRaised(object sender, MaxNotificationEventArgs e)
         {
+            // SynchObject is null once the dialog has closed.
             if (SynchObject != null)
             {
                 SynchObject.ReparseWorkspaces();
             }
         }
-
-        private MaxNotificationListener mWorkspaceCollectionListener;
-
+        /// <summary>
+        /// Static, so the remembered window bounds outlive each dialog instance.
+        /// </summary>
+        private static WindowBoundsMemento Memento
+        {
+            get;
+            set;
+        }
         private MaxNotificationListener WorkspaceCollectionListener
         {
-            get { return mWorkspaceCollectionListener; }
+            get
+            {
+                return mWorkspaceCollectionListener;
+            }
+
             set
             {
-                // Assigning a new listener or null disposes the previous one; assigning the same
-                // instance is ignored so it is not disposed.
-                if (mWorkspaceCollectionListener == value) return;
+                // Assigning the same listener again is a no-op, so a listener still in use is not
+                // disposed.
+                if (mWorkspaceCollectionListener == value)
+                {
+                    return;
+                }
+                // Replacing or clearing a listener disposes the old one. Setting null is how the
+                // Closed handler releases it.
                 if (mWorkspaceCollectionListener != null)
+                {
                     mWorkspaceCollectionListener.Dispose();
+                }
                 mWorkspaceCollectionListener = value;
             }
         }
-
-        private MaxNotificationListener mWorkspaceChangeListener;
-
         private MaxNotificationListener WorkspaceChangeListener
         {
-            get { return mWorkspaceChangeListener; }
+            get
+            {
+                return mWorkspaceChangeListener;
+            }
+
             set
             {
-                if (mWorkspaceChangeListener == value) return;
+                if (mWorkspaceChangeListener == value)
+                {
+                    return;
+                }
                 if (mWorkspaceChangeListener != null)
+                {
                     mWorkspaceChangeListener.Dispose();
+                }
                 mWorkspaceChangeListener = value;
             }
         }
-
-        private WorkspaceSynch SynchObject { get; set; }
-
+        private WorkspaceSynch SynchObject
+        {
+            get;
+            set;
+        }
         private void HandleWorkspaceManagementDialogClosed(object sender, EventArgs e)
         {
             if (Dialog != null)
             {
+                // Handlers are detached before the listeners are set to null, because the setter
+                // disposes them.
                 Dialog.Closed -= HandleWorkspaceManagementDialogClosed;
             }
-
             if (WorkspaceChangeListener != null)
             {
-                // Handlers are removed before the null assignment disposes each listener.
                 WorkspaceChangeListener.NotificationRaised -= Listener_NotificationRaised;
                 WorkspaceChangeListener = null;
             }
-
             if (WorkspaceCollectionListener != null)
             {
-                WorkspaceCollectionListener.NotificationRaised -= Listener_NotificationRaised; 
+                WorkspaceCollectionListener.NotificationRaised -= Listener_NotificationRaised;
                 WorkspaceCollectionListener = null;
             }
-
             SynchObject = null;
-            // Clearing Dialog lets CanExecute return true and Execute open a new window.
+            // Cleared last; this is what lets Execute and CanExecute open a new dialog.
             Dialog = null;
         }
 
+        #endregion
+
+
+
+
+        #region CommandProperties
         /// <summary>
-        /// Gets the default internal name of the command.  Note that internal locations are in English. 
+        /// This method returns the name for this action item. This name is different from
+        /// the DescriptionText because this name should be to represent the name for this action
+        /// in a data/code sense not mean as an identifier to an end user.
         /// </summary>
-        /// <remarks>
-        /// Internal name is used as the storage key for CUI and as the command dictionary key
-        /// for the commands the customization system.  The back-end of CUI, CustomizationManager maintains
-        /// a static dictionary of known commands that can be used in customization.  This static dictionary
-        /// assumes that the InternalActionText+InternalCategory is a unique ID to key off of.  As such two
-        /// different command types may not share a display string and category pair.
-        /// </remarks>
-        public override string InternalActionText
+        public override String InternalActionText
         {
             get
             {
@@ -219,40 +288,18 @@ namespace MaxWpfContent
         }
 
         /// <summary>
-        /// Gets the default internal category of the command.
+        /// This method returns the category name for this action item. This name is different 
+        /// from the CategoryText because this name should be to represent the name for this action
+        /// in a data/code sense not mean as an identifier to an end user.
         /// </summary>
-        public override string InternalCategory
+        public override String InternalCategory
         {
             get
             {
+                // Fixed data name, unlike the resource-based Category.
                 return "Workspaces";
             }
         }
-
         #endregion
-
-        /// <summary>
-        /// Static, so the window bounds survive between openings of the dialog.
-        /// </summary>
-        private static WindowBoundsMemento Memento
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// Gets whether the command can execute. 
-        /// </summary>
-        /// <param name="parameter">Optional parameter</param>
-        /// <returns>whether the command can execute</returns>
-        public override bool CanExecute(object parameter)
-        {
-            return Dialog == null;
-        }
-
-        public static WorkspaceManagerCommand GetInstanceOfAction()
-        {
-            return sInstance;
-        }
     }
 }

@@ -1,49 +1,103 @@
-using System.IO;
 using System;
-using CSharpUtilities;
-using WPFCustomControls;
-using System.Windows;
+using System.IO;
+using System.Linq;
 using ManagedServices;
-using UiViewModels;
-
-
 using UiViewModels.Actions;
 
 namespace MaxWpfContent.RibbonIconCommands
 {
     /// <summary>
-    /// Menu command that writes one CSV row per action in every context, giving the icon file names
-    /// at size 16 (standard) and 32 (large).
+    /// This action command is responsible for generating a Microsoft Excel CSV document with
+    /// a generic name and description.
     /// </summary>
-    internal class GenerateCompleteIconList : CuiActionCommandAdapter
+    class GenerateCompleteIconList : CuiActionCommandAdapter
     {
-        public override string ActionText { get { return "Build Complete Icon CSV"; } }
-        public override string Category { get { return "RibbonUtils"; } }
+        /// <summary>
+        /// This method returns the name of the action for this command.
+        /// </summary>
+        public override string ActionText
+        {
+            get
+            {
+                return "Build Complete Icon CSV";
+            }
+        }
 
+        /// <summary>
+        /// This method returns the category this action is found within for this command.
+        /// </summary>
+        public override string Category
+        {
+            get
+            {
+                return "RibbonUtils";
+            }
+        }
+
+        /// <summary>
+        /// This method is called when this action is to be executed.
+        /// </summary>
+        /// <param name="parameter">The parameters for this action are been specified.</param>
         public override void Execute(object parameter)
         {
-            const string strCsvFormat = "{0},{1},{2},{3}";
-            // The file in the UI write folder is overwritten on each run, and the using block
-            // closes it even if a lookup throws part way.
-            using (StreamWriter sw = new StreamWriter(Path.Combine(PathSDK.GetUiWritePath(), "complete_icon.csv")))
+            // One row per action: description, category, then the 16-pixel and 32-pixel icon
+            // filenames.
+            const string spreadSheetFormat = "{0},{1},{2},{3}";
+
+            // Written to the UI write folder. An existing complete_icon.csv is overwritten on each
+            // run.
+            using (StreamWriter writer = new StreamWriter(Path.Combine(PathSDK.GetUiWritePath(), "complete_icon.csv")))
             {
-                sw.WriteLine("Action,Category,Standard Icon Name,Large Icon Name");
-                foreach (string cxt in MaxActionItemResolver.GetContexts())
+                writer.WriteLine("Action,Category,Standard Icon Name,Large Icon Name");
+
+                // Only the all-commands category of each context is listed.
+                foreach (string contextId in MaxActionItemResolver.GetContexts())
                 {
-                    // Actions are listed per context under the all-commands category, so an action
-                    // found in several contexts gets one row for each.
-                    foreach (MaxActionItem action in MaxActionItemResolver.GetActionList(MaxActionItemResolver.GetContextId(cxt), MaxActionItemResolver.GetAllCommandsCategoryName()))
                     {
-                        sw.WriteLine(String.Format(strCsvFormat, action.DescriptionText, action.CategoryText,
-                        MaxActionItemResolver.GetActionIconFilename(action, 16), 
-                        MaxActionItemResolver.GetActionIconFilename(action, 32)));
+                        foreach (MaxActionItem action in
+                            MaxActionItemResolver.GetActionList(MaxActionItemResolver.GetContextId(contextId), MaxActionItemResolver.GetAllCommandsCategoryName()))
+                        {
+                            // Size 16 fills the Standard Icon Name column and size 32 fills the
+                            // Large Icon Name column.
+                            writer.WriteLine(string.Format(spreadSheetFormat,
+                                action.DescriptionText,
+                                action.CategoryText,
+                                MaxActionItemResolver.GetActionIconFilename(action, 16),
+                                MaxActionItemResolver.GetActionIconFilename(action, 32)));
+                        }
                     }
                 }
             }
-
         }
 
-        public override string InternalActionText { get { return ActionText; } }
-        public override string InternalCategory { get { return Category; } }
+        #region Command Properties
+
+        /// <summary>
+        /// This method returns the name for this action item. This name is different from
+        /// the DescriptionText because this name should be to represent the name for this action
+        /// in a data/code sense not mean as an identifier to an end user.
+        /// </summary>
+        public override String InternalActionText
+        {
+            get
+            {
+                // Same as ActionText, since this utility's names are not localized.
+                return ActionText;
+            }
+        }
+
+        /// <summary>
+        /// This method returns the category name for this action item. This name is different 
+        /// from the CategoryText because this name should be to represent the name for this action
+        /// in a data/code sense not mean as an identifier to an end user.
+        /// </summary>
+        public override String InternalCategory
+        {
+            get
+            {
+                return Category;
+            }
+        }
+        #endregion
     }
 }
