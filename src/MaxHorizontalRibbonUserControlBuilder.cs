@@ -1,5 +1,5 @@
 using System;
-using MaxCustomControls.DockStates;
+using UiViewModels.Actions.DockStates;
 
 namespace MaxWpfContent
 {
@@ -14,6 +14,16 @@ namespace MaxWpfContent
         {
         
         }
+        public override string ObjectName
+        {
+            get { return "Horizontal Ribbon"; }
+        }
+
+        public override string TooltipKey
+        {
+            get { return "0-0"; }
+        }
+
         public override string WindowTitle
         {
             // Title comes from the resource table, so a missing key fails here, not at startup.

@@ -1,6 +1,7 @@
 using System;
 using ManagedServices;
 using UiViewModels.Actions;
+using DockStates = UiViewModels.Actions.DockStates;
 
 namespace MaxWpfContent
 {

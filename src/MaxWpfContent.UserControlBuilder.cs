@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Win32;
 using UiViewModels.Actions;
+using DockStates = UiViewModels.Actions.DockStates;
 using CSharpUtilities;
 using System.Windows;
 using System.Windows.Input;

@@ -3,6 +3,7 @@ using CoreManagedUiControls.MaxControls.ViewportTabs;
 using ManagedServices;
 using ManagedServices.ViewportTabs;
 using UiViewModels.Actions;
+using DockStates = UiViewModels.Actions.DockStates;
 using UiViewModels.ViewportTabs;
 using WindowsPresentation = System.Windows.Controls;
 using Autodesk.Windows;

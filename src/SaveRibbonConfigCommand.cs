@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Autodesk.Windows;
+using CSharpUtilities;
 using ManagedServices;
 using UiViewModels.Actions;
 using WPFCustomControls;

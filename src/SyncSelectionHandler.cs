@@ -6,10 +6,11 @@ using System.Windows.Input;
 using MaxCustomControls;
 using ES = ExplorerFramework;
 using SE = SceneExplorer;
-using MS = ManagedServices;
 
 namespace MaxWpfContent
 {
+    using MS = ManagedServices;
+
     /// <summary>
     /// A handler of commands related to synchronizing scene explorer selection with
     /// scene selection.  This provides the "Sync Selection" capability.  Generalized

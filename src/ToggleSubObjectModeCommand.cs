@@ -1,12 +1,13 @@
 using System;
 using System.ComponentModel;
 using WPFCustomControls;
-using MS=ManagedServices;
 using UiViewModels.Actions;
 using System.Collections.Generic;
 
 namespace MaxWpfContent
 {
+	using MS=ManagedServices;
+
 	/// <summary>
 	/// A command that changes between Object and sub-object mode using Max's
 	/// current sub-object level sdk function.  The command can optionally use
