@@ -147,18 +147,6 @@ namespace CoreManagedUiControls.MaxControls.Toolbar
             }
         }
 
-        /// <summary>
-        /// Tears a copy of the panel off into a new floating toolbar, raises
-        /// CreateFloatingPanelEvent with its window and shows it.
-        /// </summary>
-        public MaxFloatingToolbar FloatPanel(ToolbarPanel panel)
-        {
-            MaxFloatingToolbar floating = new MaxFloatingToolbar();
-            floating.Panels.Add((ToolbarPanel)panel.Clone());
-            ShowFloatingToolbar(floating);
-            return floating;
-        }
-
         internal void ShowFloatingToolbar(MaxFloatingToolbar floating)
         {
             EventHandler<MaxToolbarFloatEventArgs> handler = CreateFloatingPanelEvent;

@@ -1,0 +1,629 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Columns;
+using DevExpress.XtraTreeList.Nodes;
+using ExplorerFramework;
+using ManagedServices;
+using MaxCustomControls;
+using SceneExplorer;
+using UiViewModels.Actions;
+using Xunit;
+
+namespace MaxWpfContent.Tests
+{
+    public class ExplorerCommandTests
+    {
+        class TestExplorer : Explorer
+        {
+        }
+
+        class RecordingCommand : Command
+        {
+            public bool Valid;
+            public Explorer ExplorerAtIsValid;
+            public Explorer ExplorerAtExecute;
+            public int Executions;
+
+            public override bool IsValid()
+            {
+                ExplorerAtIsValid = Explorer;
+                return Valid;
+            }
+
+            public override void Execute()
+            {
+                ExplorerAtExecute = Explorer;
+                ++Executions;
+            }
+        }
+
+        [Fact]
+        public void WithoutACommandItCannotExecuteAndExecuteDoesNothing()
+        {
+            var command = new ExplorerCommand { Explorer = new TestExplorer() };
+
+            Assert.False(command.CanExecute(null));
+            command.Execute(null);
+        }
+
+        [Fact]
+        public void TheExplorerIsHandedToTheCommandWhoseIsValidDecides()
+        {
+            var explorer = new TestExplorer();
+            var inner = new RecordingCommand();
+            var command = new ExplorerCommand { Command = inner, Explorer = explorer };
+
+            Assert.False(command.CanExecute(null));
+            inner.Valid = true;
+            Assert.True(command.CanExecute(null));
+            Assert.Same(explorer, inner.ExplorerAtIsValid);
+
+            inner.Explorer = null;
+            command.Execute(null);
+            Assert.Same(explorer, inner.ExplorerAtExecute);
+            Assert.Equal(1, inner.Executions);
+        }
+
+        [Fact]
+        public void WithoutAnExplorerTheCommandKeepsItsOwn()
+        {
+            var own = new TestExplorer();
+            var inner = new RecordingCommand { Explorer = own, Valid = true };
+            var command = new ExplorerCommand { Command = inner };
+
+            Assert.True(command.CanExecute(null));
+            command.Execute(null);
+            Assert.Same(own, inner.ExplorerAtIsValid);
+            Assert.Same(own, inner.ExplorerAtExecute);
+        }
+
+        [Fact]
+        public void SettingTheExplorerOfContainerCommandsReachesEveryCommand()
+        {
+            AssertExplorerReachesEveryCommand(new ContainerCommands(), (c, e) => c.Explorer = e);
+        }
+
+        [Fact]
+        public void SettingTheExplorerOfSceneExplorerCommandsReachesEveryCommand()
+        {
+            AssertExplorerReachesEveryCommand(new SceneExplorerCommands(), (c, e) => c.Explorer = e);
+        }
+
+        /// <summary>
+        /// Each ExplorerCommand property must hold the explorer and be valid through it (a
+        /// stand-in command is valid once it has an explorer).
+        /// </summary>
+        static void AssertExplorerReachesEveryCommand<T>(T commands, Action<T, Explorer> setExplorer)
+        {
+            var properties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(ExplorerCommand)).ToList();
+            Assert.NotEmpty(properties);
+            var explorer = new TestExplorer();
+
+            setExplorer(commands, explorer);
+
+            var missed = properties.Where(p =>
+            {
+                var command = (ExplorerCommand)p.GetValue(commands);
+                return command.Explorer != explorer || !command.CanExecute(null);
+            });
+            Assert.Empty(missed.Select(p => p.Name));
+        }
+    }
+
+    public class TreeListFindHandlerTests
+    {
+        static readonly string Name = NameProperty.GetName();
+
+        /// <summary>
+        /// A tree list with a name column and a find handler on it, as the explorer control sets
+        /// them up. Finished counts the finds that published a result: each selects inside a
+        /// BeginUpdate/EndUpdate batch, whose end the tree reports through StateChanged.
+        /// </summary>
+        class FindFixture
+        {
+            public readonly ExplorerTreeList Tree = new ExplorerTreeList();
+            public readonly TreeListFindHandler Handler;
+
+            public FindFixture(params object[] names)
+            {
+                Tree.Columns.AddField(Name);
+                foreach (object name in names)
+                {
+                    Add(name, null);
+                }
+
+                Tree.StateChanged += (s, e) =>
+                {
+                    if (Tree.State == TreeListState.Regular)
+                    {
+                        ++Finished;
+                    }
+                };
+                // ExplicitFind is registered without a default; Mono then gives null, which the
+                // (bool) getter cannot unbox (WPF gives false), so it is set here.
+                Handler = new TreeListFindHandler { TreeList = Tree, MatchedPropertyKey = Name, ExplicitFind = false };
+            }
+
+            public int Finished { get; private set; }
+
+            public string Selected
+            {
+                get { return string.Join(",", Tree.Selection.Select(n => n[Name])); }
+            }
+
+            public TreeListNode Add(object name, TreeListNode parent)
+            {
+                return Tree.AppendNode(new[] { name }, parent);
+            }
+
+            /// <summary>
+            /// Sets the pattern as the search box binding does; the callback starts the find.
+            /// </summary>
+            public void Type(string pattern)
+            {
+                WpfProperty.Set(Handler, TreeListFindHandler.SearchPatternProperty, pattern);
+            }
+
+            public void WaitForFinished(int count)
+            {
+                Assert.True(WaitFor(() => Finished >= count, 5000), "the find did not finish");
+            }
+        }
+
+        /// <summary>
+        /// A cell value whose first ToString holds that find's worker until released.
+        /// </summary>
+        class BlockingName
+        {
+            public readonly ManualResetEventSlim Entered = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+            int mCalls;
+
+            public override string ToString()
+            {
+                if (Interlocked.Increment(ref mCalls) == 1)
+                {
+                    Entered.Set();
+                    Release.Wait(5000);
+                }
+
+                return "Box999";
+            }
+        }
+
+        /// <summary>
+        /// Creating the tree list installs the WinForms synchronization context on the test thread,
+        /// so a find's completion is posted to this thread's message queue, as on the UI thread:
+        /// the wait pumps that queue.
+        /// </summary>
+        static bool WaitFor(Func<bool> condition, int milliseconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds)
+                {
+                    return false;
+                }
+
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Every style matches at the start of the name; a null expectation means no find runs.
+        /// </summary>
+        [Theory]
+        [InlineData(FindStyle.Strict, "Box", true, "Box001,Box002")]
+        [InlineData(FindStyle.Strict, "Bo.", true, "")]
+        [InlineData(FindStyle.Strict, "box", false, "Box001,Box002,box003")]
+        [InlineData(FindStyle.RegularExpression, "B.x00[13]", true, "Box001")]
+        [InlineData(FindStyle.RegularExpression, "Box[", true, null)]
+        [InlineData(FindStyle.Wildcards, "*Box", true, "Box001,Box002,MyBox")]
+        [InlineData(FindStyle.Wildcards, "?ox00*", true, "Box001,Box002,box003")]
+        [InlineData(FindStyle.Wildcards, "B.x*", true, "")]
+        [InlineData(FindStyle.Wildcards, "box*", false, "Box001,Box002,box003")]
+        public void PatternSelectsTheMatchingRows(FindStyle style, string pattern, bool caseSensitive, string expected)
+        {
+            var find = new FindFixture("Box001", "Box002", "box003", "Sphere001", "MyBox");
+            // Plain setters: the find starts when the pattern is set.
+            find.Handler.FindStyle = style;
+            find.Handler.CaseSensitive = caseSensitive;
+
+            find.Type(pattern);
+
+            if (expected == null)
+            {
+                Assert.False(WaitFor(() => find.Finished > 0, 500));
+                Assert.Equal("", find.Selected);
+            }
+            else
+            {
+                find.WaitForFinished(1);
+                Assert.Equal(expected, find.Selected);
+            }
+        }
+
+        [Fact]
+        public void ChangingTheStyleOrTheCaseOptionFindsAgain()
+        {
+            var find = new FindFixture("Box001", "box002");
+
+            find.Type("box*");
+            find.WaitForFinished(1);
+            Assert.Equal("", find.Selected);
+
+            WpfProperty.Set(find.Handler, TreeListFindHandler.FindStyleProperty, FindStyle.Wildcards);
+            find.WaitForFinished(2);
+            Assert.Equal("box002", find.Selected);
+
+            WpfProperty.Set(find.Handler, TreeListFindHandler.CaseSensitiveProperty, false);
+            find.WaitForFinished(3);
+            Assert.Equal("Box001,box002", find.Selected);
+        }
+
+        [Fact]
+        public void WithExplicitFindOnlyExecuteFindSearches()
+        {
+            var find = new FindFixture("Box001", "Sphere001");
+            find.Handler.ExplicitFind = true;
+
+            find.Type("Box");
+            Assert.False(WaitFor(() => find.Finished > 0, 300));
+
+            find.Handler.ExecuteFind();
+            find.WaitForFinished(1);
+            Assert.Equal("Box001", find.Selected);
+        }
+
+        [Fact]
+        public void AFindSelectsAndRevealsNestedMatches()
+        {
+            var find = new FindFixture("Sphere001");
+            var group = find.Add("Group", null);
+            var inner = find.Add("Inner", group);
+            find.Add("Box001", inner);
+
+            find.Type("Box");
+
+            find.WaitForFinished(1);
+            Assert.Equal("Box001", find.Selected);
+            Assert.True(group.Expanded && inner.Expanded);
+        }
+
+        [Fact]
+        public void ANewFindCancelsTheRunningOne()
+        {
+            var blocking = new BlockingName();
+            var find = new FindFixture(blocking, "Box001", "Sphere001");
+            find.Type("Box");
+            Assert.True(blocking.Entered.Wait(5000));
+
+            find.Type("Sphere");
+            find.WaitForFinished(1);
+            blocking.Release.Set();
+
+            // The first find, released, must stop without publishing its rows.
+            Assert.False(WaitFor(() => find.Finished > 1, 500));
+            Assert.Equal("Sphere001", find.Selected);
+        }
+    }
+
+    public class TreeListColumnViewModelTests
+    {
+        static TreeListColumnViewModel Bind(TreeListColumn column)
+        {
+            var viewModel = new TreeListColumnViewModel();
+            WpfProperty.Set(viewModel, TreeListColumnViewModel.TreeListColumnProperty, column);
+            return viewModel;
+        }
+
+        [Fact]
+        public void TakesTheStateOfItsColumn()
+        {
+            var tree = new TreeList();
+            var column = tree.Columns.AddField("Name");
+            column.Caption = "Label";
+
+            var viewModel = Bind(column);
+
+            Assert.Equal("Label", viewModel.Caption);
+            Assert.True(viewModel.Visible);
+        }
+
+        [Fact]
+        public void FollowsTheChangesOfItsColumn()
+        {
+            var tree = new TreeList();
+            var column = tree.Columns.AddField("Name");
+            var viewModel = Bind(column);
+
+            column.Caption = "Label";
+            column.Visible = false;
+
+            Assert.Equal("Label", viewModel.Caption);
+            Assert.False(viewModel.Visible);
+        }
+
+        [Fact]
+        public void TheCaptionIsWrittenBackOnlyWhenItDiffers()
+        {
+            var tree = new TreeList();
+            var column = tree.Columns.AddField("Name");
+            var viewModel = Bind(column);
+            // Plain setter (no callback), so the next set runs the callback with the caption the
+            // column already shows (its field name), as WPF does when the view model copies it.
+            viewModel.Caption = "";
+
+            WpfProperty.Set(viewModel, TreeListColumnViewModel.CaptionProperty, "Name");
+            Assert.Equal("", column.Caption);
+
+            WpfProperty.Set(viewModel, TreeListColumnViewModel.CaptionProperty, "Label");
+            Assert.Equal("Label", column.Caption);
+        }
+
+        [Fact]
+        public void VisibilityIsWrittenBackOnlyWhenItDiffersAndShowingFocuses()
+        {
+            var tree = new TreeList();
+            var name = tree.Columns.AddField("Name");
+            var other = tree.Columns.AddField("Other");
+            tree.FocusedColumn = name;
+            var viewModel = Bind(other);
+            // Plain setter (no callback), so the next set echoes the column's own visibility.
+            viewModel.Visible = false;
+
+            WpfProperty.Set(viewModel, TreeListColumnViewModel.VisibleProperty, true);
+            Assert.Same(name, tree.FocusedColumn);
+
+            WpfProperty.Set(viewModel, TreeListColumnViewModel.VisibleProperty, false);
+            Assert.False(other.Visible);
+            Assert.Same(name, tree.FocusedColumn);
+
+            WpfProperty.Set(viewModel, TreeListColumnViewModel.VisibleProperty, true);
+            Assert.True(other.Visible);
+            Assert.Same(other, tree.FocusedColumn);
+        }
+    }
+
+    public class TreeListNameEditorCommandTests
+    {
+        static MaxTreeList NameTree()
+        {
+            var tree = new MaxTreeList { EditingEnabled = true };
+            tree.Columns.AddField(NameProperty.GetName());
+            tree.Columns.AddField("Other");
+            tree.FocusedNode = tree.AppendNode(new object[] { "Box001", "old" }, null);
+            return tree;
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("tree")]
+        [InlineData("editing")]
+        [InlineData("focused row")]
+        [InlineData("visible name column")]
+        [InlineData("writable name column")]
+        public void CanRenameOnlyWithEditingAFocusedRowAndAVisibleWritableNameColumn(string missing)
+        {
+            var tree = NameTree();
+            var command = new TreeListNameEditorCommand { TreeList = tree };
+            var nameColumn = tree.Columns.ColumnByFieldName(NameProperty.GetName());
+            switch (missing)
+            {
+                case "tree": command.TreeList = null; break;
+                case "editing": tree.EditingEnabled = false; break;
+                case "focused row": tree.FocusedNode = null; break;
+                case "visible name column": nameColumn.Visible = false; break;
+                case "writable name column": nameColumn.ReadOnly = true; break;
+            }
+
+            Assert.Equal(missing == null, command.CanExecute(null));
+        }
+
+        [Fact]
+        public void ExecuteClosesTheOpenEditorAndEditsTheName()
+        {
+            var tree = NameTree();
+            tree.FocusedColumn = tree.Columns.ColumnByFieldName("Other");
+            tree.ShowEditor();
+            tree.Controls.OfType<TextBox>().Single().Text = "edited";
+
+            new TreeListNameEditorCommand { TreeList = tree }.Execute(null);
+
+            Assert.Equal("edited", tree.FocusedNode["Other"]);
+            Assert.Same(tree.Columns.ColumnByFieldName(NameProperty.GetName()), tree.FocusedColumn);
+            Assert.Equal("Box001", tree.Controls.OfType<TextBox>().Single().Text);
+        }
+    }
+
+    public class SyncSelectionHandlerTests : IDisposable
+    {
+        readonly SyncSelectionHandler mHandler = new SyncSelectionHandler();
+        readonly ExplorerTreeList mTree = new ExplorerTreeList();
+        readonly TreeListNode mFirst;
+        readonly TreeListNode mSecond;
+
+        public SyncSelectionHandlerTests()
+        {
+            mTree.Columns.AddField(NameProperty.GetName());
+            mFirst = mTree.AppendNode(new object[] { "Box001" }, null);
+            mSecond = mTree.AppendNode(new object[] { "Box002" }, null);
+            // SceneSelectionLocked is registered without a default; Mono then gives null, which
+            // the (bool) getter cannot unbox (WPF gives false), so it is set here.
+            mHandler.SceneSelectionLocked = false;
+            WpfProperty.Set(mHandler, SyncSelectionHandler.TreeListProperty, mTree);
+            // Plain setter: through WpfProperty.Set the callback would pull the scene selection,
+            // which throws under Mono (see AssertSceneSyncAttempted).
+            mHandler.SyncSelection = true;
+        }
+
+        public void Dispose()
+        {
+            // The host keeps the handler's listeners after the test; with sync off they do nothing
+            // when later tests raise scene notifications.
+            mHandler.SyncSelection = false;
+            AppSDK.SetSelectionLocked(false);
+        }
+
+        static void Select(TreeListNode node)
+        {
+            ((MaxTreeList)node.TreeList).SetSelection(new[] { node });
+        }
+
+        /// <summary>
+        /// Pushing and pulling the selection use WPF's Mouse and Cursors (PresentationCore), which
+        /// Mono lacks: calling PushSelectionToScene or PullSelectionFromScene throws
+        /// FileNotFoundException naming PresentationCore (a TypeLoadException would name it too).
+        /// That exception is the sign a push or pull was attempted; no exception means none was.
+        /// </summary>
+        static void AssertSceneSyncAttempted(Action action)
+        {
+            Exception e = Record.Exception(action);
+            Assert.True((e is FileNotFoundException || e is TypeLoadException) && e.Message.Contains("PresentationCore"),
+                "expected a push or pull of the scene selection, got: " + (e == null ? "no exception" : e.ToString()));
+        }
+
+        [Fact]
+        public void SelectingRowsPushesToTheSceneOnlyWhileSyncIsOn()
+        {
+            mHandler.SyncSelection = false;
+            Select(mFirst);
+
+            mHandler.SyncSelection = true;
+            AssertSceneSyncAttempted(() => Select(mSecond));
+        }
+
+        [Fact]
+        public void TurningSyncOnPullsTheSceneSelection()
+        {
+            WpfProperty.Set(mHandler, SyncSelectionHandler.SyncSelectionProperty, false);
+
+            AssertSceneSyncAttempted(() => WpfProperty.Set(mHandler, SyncSelectionHandler.SyncSelectionProperty, true));
+        }
+
+        [Fact]
+        public void APushDuringAnUpdateWaitsForItsEnd()
+        {
+            mTree.BeginUpdate();
+            Select(mFirst);
+
+            AssertSceneSyncAttempted(() => mTree.EndUpdate());
+        }
+
+        [Fact]
+        public void NothingIsPushedWhileTheSceneSelectionIsLocked()
+        {
+            AppSDK.SetSelectionLocked(true);
+            Select(mFirst);
+
+            // Selected while locked: not pushed after the update even though unlocked by then.
+            mTree.BeginUpdate();
+            Select(mSecond);
+            AppSDK.SetSelectionLocked(false);
+            mTree.EndUpdate();
+
+            // Deferred while unlocked, then locked before the update ends: dropped.
+            mTree.BeginUpdate();
+            Select(mFirst);
+            AppSDK.SetSelectionLocked(true);
+            mTree.EndUpdate();
+
+            AppSDK.SetSelectionLocked(false);
+            AssertSceneSyncAttempted(() => Select(mSecond));
+        }
+
+        [Fact]
+        public void ReplacingTheTreeListMovesTheWiring()
+        {
+            var other = new ExplorerTreeList();
+            other.Columns.AddField(NameProperty.GetName());
+            var row = other.AppendNode(new object[] { "Sphere001" }, null);
+
+            WpfProperty.Set(mHandler, SyncSelectionHandler.TreeListProperty, other);
+
+            Select(mFirst);
+            AssertSceneSyncAttempted(() => Select(row));
+        }
+
+        [Fact]
+        public void SceneSelectionChangesArePulledExceptDuringAListReset()
+        {
+            AssertSceneSyncAttempted(() => MaxNotificationListener.Raise(MaxNotificationCodes.SceneSelectionChanged));
+
+            Exception duringReset = new Exception("not raised");
+            mTree.ListResetting += (s, e) => duringReset =
+                Record.Exception(() => MaxNotificationListener.Raise(MaxNotificationCodes.SceneSelectionChanged));
+
+            // The reset pulls the scene selection once it is done.
+            AssertSceneSyncAttempted(() => mTree.DataFacade = new DataFacade("v", new INodeTraversal(), NodePropertyRegistry.GetInstance()));
+            Assert.Null(duringReset);
+        }
+    }
+
+    public class SceneExplorerActionItemCreatorTests
+    {
+        [Fact]
+        public void TheBatchHasOneBuilderPerConfigurationAlsoForOnesAddedLater()
+        {
+            var configurations = ConfigurationManager.Instance.Configurations;
+            var first = new SceneExplorerConfiguration { Name = "First" };
+            var later = new SceneExplorerConfiguration { Name = "Later" };
+            configurations.Add(first);
+            try
+            {
+                var batch = SceneExplorerActionItemCreator.Instance.BatchCreateActionItems();
+                configurations.Add(later);
+
+                var built = batch.Select(a => ((SceneExplorerControlBuilder)a).Configuration).ToList();
+                Assert.Equal(configurations.ToList(), built);
+            }
+            finally
+            {
+                configurations.Remove(first);
+                configurations.Remove(later);
+            }
+        }
+
+        [Fact]
+        public void CreateActionItemAnnouncesABuilderForTheConfiguration()
+        {
+            var creator = SceneExplorerActionItemCreator.Instance;
+            var configuration = new SceneExplorerConfiguration { Name = "View" };
+            ActionItemEventArgs raised = null;
+            EventHandler<ActionItemEventArgs> handler = (s, e) => raised = e;
+            creator.ActionItemCreated += handler;
+            try
+            {
+                creator.CreateActionItem(configuration);
+            }
+            finally
+            {
+                creator.ActionItemCreated -= handler;
+            }
+
+            Assert.NotNull(raised);
+            Assert.Same(configuration, Assert.IsType<SceneExplorerControlBuilder>(raised.Action).Configuration);
+        }
+
+        [Fact]
+        public void TheBuilderTextsFollowTheConfigurationName()
+        {
+            var configuration = new SceneExplorerConfiguration { Name = "Lights" };
+            var builder = new SceneExplorerControlBuilder { Configuration = configuration };
+
+            configuration.Name = "Cameras";
+
+            Assert.Equal(new[] { "Cameras", "Cameras", "Cameras", "Cameras" },
+                new[] { builder.ActionText, builder.ButtonText, builder.WindowTitle, builder.InternalActionText });
+        }
+    }
+}
