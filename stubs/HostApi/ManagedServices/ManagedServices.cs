@@ -23,8 +23,8 @@ namespace ManagedServices
         /// <summary>Stand-in only: whether the host runs without user interaction.</summary>
         public static bool QuietMode { get; set; }
 
-        /// <summary>Stand-in only: whether the host supports the ribbon.</summary>
-        public static bool RibbonSupportEnabled { get; set; }
+        /// <summary>Stand-in only: whether the host supports the ribbon; on by default.</summary>
+        public static bool RibbonSupportEnabled { get; set; } = true;
 
         /// <summary>
         /// Stand-in only: screen rectangles of the visible view panels, in panel order.
