@@ -95,30 +95,15 @@ namespace WPFCustomControls
         /// </summary>
         public void Save(string fileName)
         {
-            // The host window and the active tab are references to objects living elsewhere
-            // (the active tab is already one of Tabs), so they are left out of the file.
-            IRibbonControlHostWindow hostWindow = HostWindow;
-            RibbonTab activeTab = ActiveTab;
-            string xaml;
-            try
+            StringBuilder builder = new StringBuilder();
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = true;
+            settings.OmitXmlDeclaration = true;
+            using (XmlWriter writer = XmlWriter.Create(builder, settings))
             {
-                HostWindow = null;
-                ActiveTab = null;
-                StringBuilder builder = new StringBuilder();
-                XmlWriterSettings settings = new XmlWriterSettings();
-                settings.Indent = true;
-                settings.OmitXmlDeclaration = true;
-                using (XmlWriter writer = XmlWriter.Create(builder, settings))
-                {
-                    XamlWriter.Save(this, writer);
-                }
-                xaml = builder.ToString();
+                XamlWriter.Save(this, writer);
             }
-            finally
-            {
-                HostWindow = hostWindow;
-                ActiveTab = activeTab;
-            }
+            string xaml = builder.ToString();
 
             // Serialized first, so a failure leaves the previous file as it was.
             File.WriteAllText(fileName, xaml, Encoding.UTF8);

@@ -111,6 +111,8 @@ namespace Autodesk.Windows
             get { return mTabs; }
         }
 
+        /// <summary>One of Tabs; not written to the saved ribbon.</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public RibbonTab ActiveTab { get; set; }
 
         public RibbonDock Dock { get; set; }
@@ -146,7 +148,8 @@ namespace Autodesk.Windows
         /// <summary>True while a panel of this ribbon is being dragged.</summary>
         public bool IsDragging { get; protected set; }
 
-        /// <summary>The window or control hosting this ribbon.</summary>
+        /// <summary>The window or control hosting this ribbon; not written to the saved ribbon.</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public IRibbonControlHostWindow HostWindow { get; set; }
     }
 
