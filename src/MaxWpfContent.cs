@@ -363,10 +363,11 @@ namespace MaxWpfContent
 			FloatingWindow.FrameClosed += HandleFrameClosed;
 			// Placed at the cursor once loaded, and faded out as the cursor moves away.
 			FloatingWindow.Loaded += new FloatingRibbonFrameManager(FloatingWindow).HandleRibbonPanelFrameAutoPositionOnLoaded;
-			DispatcherTimer fadingTimer = new DispatcherTimer { Tag = FloatingWindow };
+			DispatcherTimer fadingTimer = new DispatcherTimer { Tag = FloatingWindow, Interval = TimeSpan.FromMilliseconds(50) };
 			fadingTimer.Tick += WindowFadingController.HandleTick;
+			// Started once the frame is shown: a panel index past the ribbon's panels shows none.
+			FloatingWindow.Loaded += (sender, e) => fadingTimer.Start();
 			FloatingWindow.Closed += (sender, e) => fadingTimer.Stop();
-			fadingTimer.Start();
 			FloatingWindow.ShowPanels(ribbon.FindActionItemPanel(PanelIndex));
 		}
 

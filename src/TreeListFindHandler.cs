@@ -290,7 +290,7 @@ namespace MaxWpfContent
         /// </summary>
         private void FindWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled || e.Result == null || e.Error != null)
+            if (e.Error != null || e.Cancelled || e.Result == null)
             {
                 return; //Ignore matching or selecting errors
             }

@@ -807,8 +807,7 @@ namespace MaxWpfContent.GraphicalMenus
                 }
                 else
                 {
-                    // When an item cannot be resolved, the stub is only returned and item.Action
-                    // is left unchanged.
+                    // When an item cannot be resolved, the item gets a stub that says so.
                     action = new CuiActionDesignStub()
                     {
                         ActionText =
@@ -817,6 +816,7 @@ namespace MaxWpfContent.GraphicalMenus
                                 menuItem.ActionItem == null ? MaxWpfContentResources.Resources["unknown"].ToString()
                                       : menuItem.ActionItem.DescriptionText)
                     };
+                    item.Action = action;
                 }
             }
             finally

@@ -108,9 +108,9 @@ namespace MaxWpfContent.GraphicalMenus
 				return;
 			}
 			var status = findStatus(list);
-			// Removing at or before the cursor shifts placed entries left, so the cursor moves
-			// with them.
-			if (status.index >= index)
+			// Removing before the cursor shifts placed entries left, so the cursor moves with
+			// them; the entry at the cursor is not placed yet.
+			if (status.index > index)
 			{
 				status.index--;
 			}

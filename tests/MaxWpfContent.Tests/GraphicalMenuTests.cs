@@ -99,6 +99,22 @@ namespace MaxWpfContent.Tests
         }
 
         [Fact]
+        public void RemovingTheEntryAtTheCursorKeepsThePlacedEntries()
+        {
+            var items = new ObservableCollection<ToolbarItem> { Item(1), Item(2), Item(3) };
+
+            using (var updater = new MenuUpdater(new List<ToolbarPanel>()))
+            {
+                updater.Add<ToolbarItem, MaxToolbarItem>(items, new IntPtr(3));
+                updater.Add<ToolbarItem, MaxToolbarItem>(items, new IntPtr(1));
+                // The trailing entry (2) was not placed this pass: removing it leaves 3 and 1.
+                updater.RemoveAt(items, items.Count - 1);
+            }
+
+            Assert.Equal(new[] { new IntPtr(3), new IntPtr(1) }, Pointers(items));
+        }
+
+        [Fact]
         public void ChangesReachEveryFloatingPanelWithTheSamePointer()
         {
             var panel = new MaxToolbarPanel { NativePointer = new IntPtr(10) };

@@ -299,6 +299,54 @@ namespace MaxWpfContent.Tests
             Assert.True(group.Expanded && inner.Expanded);
         }
 
+        /// <summary>
+        /// Runs a find's completion where it is posted and keeps what it throws, which the
+        /// WinForms context under Mono would drop.
+        /// </summary>
+        class RecordingContext : SynchronizationContext
+        {
+            public readonly ManualResetEventSlim Completed = new ManualResetEventSlim();
+            public Exception Thrown;
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                try
+                {
+                    callback(state);
+                }
+                catch (Exception e)
+                {
+                    Thrown = e;
+                }
+                finally
+                {
+                    Completed.Set();
+                }
+            }
+        }
+
+        [Fact]
+        public void AFailedFindSelectsNothingAndDoesNotThrow()
+        {
+            // A row without a name makes the match throw on the worker.
+            var find = new FindFixture("Box001", null);
+            var context = new RecordingContext();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                find.Type("Box");
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.True(context.Completed.Wait(5000), "the find did not complete");
+            Assert.Null(context.Thrown);
+            Assert.Equal("", find.Selected);
+        }
+
         [Fact]
         public void ANewFindCancelsTheRunningOne()
         {

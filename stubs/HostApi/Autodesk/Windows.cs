@@ -185,7 +185,8 @@ namespace Autodesk.Windows
 
         public bool IsVisible { get; set; }
 
-        /// <summary>True while the panel floats outside the ribbon.</summary>
+        /// <summary>True while the panel floats outside the ribbon; not saved with the ribbon.</summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public bool IsFloating { get; set; }
     }
 

@@ -94,7 +94,12 @@ namespace CoreManagedUiControls.MaxDialogs.Workspaces
 
             mName.MinWidth = 240;
             mName.TextChanged += (sender, e) => UpdateOk();
-            mOk.Click += (sender, e) => DialogResult = true;
+            // The typed name is also the new workspace's identifier, which the caller makes file-safe.
+            mOk.Click += (sender, e) =>
+            {
+                mWorkspace.Identifier = mWorkspace.Name;
+                DialogResult = true;
+            };
             Button cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 75, Margin = new Thickness(4) };
 
             StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
@@ -110,7 +115,8 @@ namespace CoreManagedUiControls.MaxDialogs.Workspaces
         /// <summary>Name of the workspace the new one starts from.</summary>
         public string OriginalWorkspaceName { get; set; }
 
-        /// <summary>The new workspace; its Name is edited in the dialog.</summary>
+        /// <summary>The new workspace; its Name is edited in the dialog, and on OK its Identifier
+        /// takes that name.</summary>
         public WorkspaceLoaderItem Workspace
         {
             get { return mWorkspace; }
