@@ -328,6 +328,13 @@ namespace DevExpress.XtraTreeList
             }
         }
 
+        /// <summary>
+        /// Called when an edit is posted to a cell.
+        /// </summary>
+        protected virtual void OnCellValueChanged(TreeListNode node, TreeListColumn column)
+        {
+        }
+
         protected virtual void OnSelectionChanged(EventArgs e)
         {
             var handler = SelectionChanged;
@@ -424,6 +431,7 @@ namespace DevExpress.XtraTreeList
                 if (editor.Text != oldText)
                 {
                     mEditedNode[mEditedColumn] = editor.Text;
+                    OnCellValueChanged(mEditedNode, mEditedColumn);
                 }
             }
 

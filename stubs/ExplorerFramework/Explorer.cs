@@ -7,10 +7,13 @@ using System.Linq;
 namespace ExplorerFramework
 {
     /// <summary>
-    /// A view over scene nodes that commands act on.
+    /// A view over scene nodes that commands act on, through the nodes of its selected rows.
     /// </summary>
     public interface Explorer
     {
+        List<TraversalNode> GetSelectedNodes();
+
+        void SetSelectedNodes(List<TraversalNode> nodes);
     }
 
     /// <summary>
@@ -32,10 +35,11 @@ namespace ExplorerFramework
     }
 
     /// <summary>
-    /// A node reached by a scene traversal.
+    /// A node reached by a scene traversal; Parent is the node it hangs under, null for the root.
     /// </summary>
     public class TraversalNode
     {
+        public TraversalNode Parent { get; protected set; }
     }
 
     public enum FindStyle
@@ -46,8 +50,10 @@ namespace ExplorerFramework
     }
 
     /// <summary>
-    /// Gives an explorer its rows: the nodes of a traversal, the properties describing them, and
-    /// the filter deciding which are shown.
+    /// Gives an explorer its rows: the nodes of a traversal (its first node is the traversal
+    /// root), the properties describing them, and the filter deciding which are shown.
+    /// FilterChanged is raised when the filter model is replaced or changes, and when the root is
+    /// included or left out.
     /// </summary>
     public class DataFacade
     {
@@ -55,18 +61,47 @@ namespace ExplorerFramework
         private readonly IEnumerable<TraversalNode> mTraversal;
         private readonly ITypedList mProperties;
         private List<TraversalNode> mNodes;
+        private FilterModel mFilterModel;
+        private bool mIncludeTraversalRoot = true;
 
         public DataFacade(string name, IEnumerable<TraversalNode> traversal, ITypedList properties)
         {
             mName = name;
             mTraversal = traversal;
             mProperties = properties;
-            IncludeTraversalRoot = true;
         }
 
-        public FilterModel FilterModel { get; set; }
+        public event EventHandler FilterChanged;
 
-        public bool IncludeTraversalRoot { get; set; }
+        public FilterModel FilterModel
+        {
+            get { return mFilterModel; }
+            set
+            {
+                if (mFilterModel != null)
+                {
+                    mFilterModel.PropertyChanged -= HandleFilterModelChanged;
+                }
+
+                mFilterModel = value;
+                if (mFilterModel != null)
+                {
+                    mFilterModel.PropertyChanged += HandleFilterModelChanged;
+                }
+
+                OnFilterChanged();
+            }
+        }
+
+        public bool IncludeTraversalRoot
+        {
+            get { return mIncludeTraversalRoot; }
+            set
+            {
+                mIncludeTraversalRoot = value;
+                OnFilterChanged();
+            }
+        }
 
         public string KeyFieldName { get; set; }
 
@@ -78,8 +113,8 @@ namespace ExplorerFramework
         }
 
         /// <summary>
-        /// The traversal's nodes that match. The nodes are read from the traversal once and held
-        /// until ReleaseTraversalNodes.
+        /// The traversal's nodes that match, the root left out unless IncludeTraversalRoot. The
+        /// nodes are read from the traversal once and held until ReleaseTraversalNodes.
         /// </summary>
         public List<TraversalNode> FindAll(Predicate<TraversalNode> match)
         {
@@ -88,7 +123,7 @@ namespace ExplorerFramework
                 mNodes = mTraversal.ToList();
             }
 
-            return mNodes.FindAll(match);
+            return mNodes.Skip(IncludeTraversalRoot ? 0 : 1).Where(node => match(node)).ToList();
         }
 
         public void ReleaseTraversalNodes()
@@ -99,6 +134,20 @@ namespace ExplorerFramework
         public override string ToString()
         {
             return mName;
+        }
+
+        private void HandleFilterModelChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnFilterChanged();
+        }
+
+        private void OnFilterChanged()
+        {
+            var handler = FilterChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using ExplorerFramework;
 
@@ -41,9 +42,12 @@ namespace MaxCustomControls
 
     /// <summary>
     /// A multi-selection tree list showing the nodes of a data facade: one column per facade
-    /// property (key and parent fields left out) and one row per traversal node. Setting
-    /// DataFacade rebuilds the list between ListResetting and ListReset. UserSelectionChanged
-    /// follows every selection change except those made by the rebuild.
+    /// property (key and parent fields left out) and one row per traversal node that the facade's
+    /// filter model lets through, under the row of its nearest listed ancestor. Setting
+    /// DataFacade rebuilds the list, and a change of the facade's filter its rows, between
+    /// ListResetting and ListReset. An edit posted in a cell is written to the node through the
+    /// column's property. UserSelectionChanged follows every selection change except those made
+    /// by a rebuild.
     /// </summary>
     public class ExplorerTreeList : MaxTreeList, Explorer
     {
@@ -71,9 +75,24 @@ namespace MaxCustomControls
             get { return mDataFacade; }
             set
             {
+                if (mDataFacade != null)
+                {
+                    mDataFacade.FilterChanged -= HandleFilterChanged;
+                }
+
                 mDataFacade = value;
-                ResetList();
+                if (mDataFacade != null)
+                {
+                    mDataFacade.FilterChanged += HandleFilterChanged;
+                }
+
+                ResetList(true);
             }
+        }
+
+        public List<TraversalNode> GetSelectedNodes()
+        {
+            return Selection.Select(NodeOf).ToList();
         }
 
         /// <summary>
@@ -94,6 +113,13 @@ namespace MaxCustomControls
             SelectNodes(NodesInOrder().Where(n => !Selection.Contains(n)));
         }
 
+        protected override void OnCellValueChanged(TreeListNode row, TreeListColumn column)
+        {
+            base.OnCellValueChanged(row, column);
+            PropertyDescriptor property = mDataFacade.GetItemProperties().Find(column.FieldName, false);
+            property.SetValue(NodeOf(row), row[column]);
+        }
+
         protected override void OnSelectionChanged(EventArgs e)
         {
             base.OnSelectionChanged(e);
@@ -110,7 +136,20 @@ namespace MaxCustomControls
             return all;
         }
 
-        private void ResetList()
+        private TraversalNode NodeOf(TreeListNode row)
+        {
+            return mRows.First(pair => pair.Value == row).Key;
+        }
+
+        private void HandleFilterChanged(object sender, EventArgs e)
+        {
+            ResetList(false);
+        }
+
+        /// <summary>
+        /// Lists the facade's rows again, and its columns too when withColumns is set.
+        /// </summary>
+        private void ResetList(bool withColumns)
         {
             Raise(ListResetting);
             mResetting = true;
@@ -118,24 +157,38 @@ namespace MaxCustomControls
             try
             {
                 ClearNodes();
-                Columns.Clear();
                 mRows.Clear();
+                if (withColumns)
+                {
+                    Columns.Clear();
+                }
+
                 if (mDataFacade != null)
                 {
                     List<PropertyDescriptor> properties = mDataFacade.GetItemProperties()
                         .OfType<PropertyDescriptor>()
                         .Where(p => p.Name != mDataFacade.KeyFieldName && p.Name != mDataFacade.ParentFieldName)
                         .ToList();
-                    foreach (PropertyDescriptor property in properties)
+                    if (withColumns)
                     {
-                        var column = Columns.AddField(property.Name);
-                        column.Caption = property.DisplayName;
-                        column.ReadOnly = property.IsReadOnly;
+                        foreach (PropertyDescriptor property in properties)
+                        {
+                            var column = Columns.AddField(property.Name);
+                            column.Caption = property.DisplayName;
+                            column.ReadOnly = property.IsReadOnly;
+                        }
                     }
 
-                    foreach (TraversalNode node in mDataFacade.FindAll(n => true))
+                    FilterModel filter = mDataFacade.FilterModel;
+                    foreach (TraversalNode node in mDataFacade.FindAll(n => filter == null || !filter.Filter(n)))
                     {
-                        mRows[node] = AppendNode(properties.Select(p => p.GetValue(node)).ToArray(), null);
+                        TraversalNode parent = node.Parent;
+                        while (parent != null && !mRows.ContainsKey(parent))
+                        {
+                            parent = parent.Parent;
+                        }
+
+                        mRows[node] = AppendNode(properties.Select(p => p.GetValue(node)).ToArray(), parent == null ? null : mRows[parent]);
                     }
                 }
             }

@@ -1,10 +1,13 @@
 // Stand-in for the host's API, written from this project's calls.
+using System.Linq;
 using ExplorerFramework;
 
 namespace SceneExplorer
 {
-    // The scene commands act on the host scene through their Explorer. The stand-in has no
-    // scene, so Execute has nothing to change; IsValid is the base rule (an explorer is set).
+    // The scene commands act on the scene through their Explorer; IsValid is the base rule (an
+    // explorer is set). Pull and select-in-scene move the selection between the explorer and the
+    // stand-in scene. The others change the host's 3D scene (containers, groups, links, copies,
+    // deletion, the track view), which is not rebuilt: their Execute stays empty.
 
     /// <summary>
     /// Selects in the explorer the nodes selected in the scene.
@@ -18,6 +21,7 @@ namespace SceneExplorer
 
         public override void Execute()
         {
+            Explorer.SetSelectedNodes(Scene.Selection.Cast<TraversalNode>().ToList());
         }
     }
 
@@ -33,6 +37,7 @@ namespace SceneExplorer
 
         public override void Execute()
         {
+            Scene.Select(Explorer.GetSelectedNodes());
         }
     }
 

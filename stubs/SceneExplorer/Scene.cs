@@ -6,17 +6,87 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using ExplorerFramework;
+using ManagedServices;
 
 namespace SceneExplorer
 {
     /// <summary>
-    /// Walks the nodes of the host scene. The stand-in has no scene, so the walk yields nothing.
+    /// The host's scene, which a run fills: a root, the nodes under it (each added after its
+    /// parent) and the selected nodes. Changing the selection raises SceneSelectionChanged, as
+    /// the host does.
+    /// </summary>
+    public static class Scene
+    {
+        private static readonly SceneNode sRoot = new SceneNode("Scene Root", null, null);
+        private static readonly List<SceneNode> sNodes = new List<SceneNode>();
+        private static List<SceneNode> sSelection = new List<SceneNode>();
+
+        public static SceneNode Root
+        {
+            get { return sRoot; }
+        }
+
+        public static IEnumerable<SceneNode> Nodes
+        {
+            get { return sNodes.ToList(); }
+        }
+
+        public static List<SceneNode> Selection
+        {
+            get { return sSelection.ToList(); }
+        }
+
+        /// <summary>
+        /// Adds a node under parent, or under the root when parent is null.
+        /// </summary>
+        public static SceneNode AddNode(string name, RegisteredObjectType type, SceneNode parent)
+        {
+            var node = new SceneNode(name, type.UnderlyingValue, parent ?? sRoot);
+            sNodes.Add(node);
+            return node;
+        }
+
+        public static void Select(IEnumerable<TraversalNode> nodes)
+        {
+            sSelection = nodes.OfType<SceneNode>().Distinct().ToList();
+            MaxNotificationListener.Raise(MaxNotificationCodes.SceneSelectionChanged);
+        }
+
+        /// <summary>
+        /// Leaves only the root, with nothing selected.
+        /// </summary>
+        public static void Clear()
+        {
+            sNodes.Clear();
+            sSelection.Clear();
+        }
+    }
+
+    /// <summary>
+    /// A node of the scene: its name and object type (none for the root).
+    /// </summary>
+    public class SceneNode : TraversalNode
+    {
+        internal SceneNode(string name, ObjectType objectType, SceneNode parent)
+        {
+            Name = name;
+            ObjectType = objectType;
+            Parent = parent;
+        }
+
+        public string Name { get; set; }
+
+        public ObjectType ObjectType { get; private set; }
+    }
+
+    /// <summary>
+    /// Walks the scene: its root first, then its nodes, parents before their children.
     /// </summary>
     public class INodeTraversal : IEnumerable<TraversalNode>
     {
         public IEnumerator<TraversalNode> GetEnumerator()
         {
-            return Enumerable.Empty<TraversalNode>().GetEnumerator();
+            return new[] { Scene.Root }.Concat(Scene.Nodes).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -36,7 +106,8 @@ namespace SceneExplorer
 
         private NodePropertyRegistry()
         {
-            mProperties.Add(new NodePropertyDescriptor(NameProperty.GetName(), typeof(string)));
+            mProperties.Add(new NodePropertyDescriptor(NameProperty.GetName(), typeof(string),
+                node => node.Name, (node, value) => node.Name = (string)value));
         }
 
         public static NodePropertyRegistry GetInstance()
@@ -55,17 +126,20 @@ namespace SceneExplorer
         }
 
         /// <summary>
-        /// A property of scene nodes. Its values live in the host scene, which the stand-in does
-        /// not have, so a node reads as having no value.
+        /// A property of scene nodes, read and written on the node.
         /// </summary>
         private class NodePropertyDescriptor : PropertyDescriptor
         {
             private readonly Type mPropertyType;
+            private readonly Func<SceneNode, object> mGetValue;
+            private readonly Action<SceneNode, object> mSetValue;
 
-            public NodePropertyDescriptor(string name, Type propertyType)
+            public NodePropertyDescriptor(string name, Type propertyType, Func<SceneNode, object> getValue, Action<SceneNode, object> setValue)
                 : base(name, null)
             {
                 mPropertyType = propertyType;
+                mGetValue = getValue;
+                mSetValue = setValue;
             }
 
             public override Type ComponentType
@@ -90,7 +164,7 @@ namespace SceneExplorer
 
             public override object GetValue(object component)
             {
-                return null;
+                return mGetValue((SceneNode)component);
             }
 
             public override void ResetValue(object component)
@@ -99,6 +173,7 @@ namespace SceneExplorer
 
             public override void SetValue(object component, object value)
             {
+                mSetValue((SceneNode)component, value);
             }
 
             public override bool ShouldSerializeValue(object component)
@@ -143,6 +218,7 @@ namespace SceneExplorer
     public class RegisteredObjectType
     {
         private static readonly RegisteredObjectType sGeometry = new RegisteredObjectType("Geometry");
+        private static readonly RegisteredObjectType sHelper = new RegisteredObjectType("Helper");
 
         private RegisteredObjectType(string objectTypeName)
         {
@@ -154,11 +230,16 @@ namespace SceneExplorer
             get { return sGeometry; }
         }
 
+        public static RegisteredObjectType Helper
+        {
+            get { return sHelper; }
+        }
+
         public ObjectType UnderlyingValue { get; private set; }
 
         internal static IEnumerable<RegisteredObjectType> All
         {
-            get { return new[] { Geometry }; }
+            get { return new[] { Geometry, Helper }; }
         }
     }
 
@@ -171,14 +252,20 @@ namespace SceneExplorer
     }
 
     /// <summary>
-    /// The filters of a scene explorer: its display filter list plus a model of user conditions,
-    /// which filters only while enabled.
+    /// The filters of a scene explorer: its display filter list (one item per registered object
+    /// type) plus a model of user conditions, which filters only while enabled. A change of the
+    /// condition model is a change of this model.
     /// </summary>
     public class SceneExplorerFilterModel : FilterModel
     {
         public SceneExplorerFilterModel()
         {
             ConditionFilterModel = new FilterModel { Enabled = false };
+            ConditionFilterModel.PropertyChanged += (sender, e) => OnPropertyChanged("ConditionFilterModel");
+            foreach (ObjectType type in ObjectTypeProperty.GetRegisteredObjectTypeCollection())
+            {
+                AddFilter(new ObjectTypeFilterItem(type));
+            }
         }
 
         public FilterModel ConditionFilterModel { get; private set; }
@@ -272,6 +359,45 @@ namespace SceneExplorer
         internal bool ConditionsEnabled { get; private set; }
 
         internal List<IFilterItem> Conditions { get; private set; }
+    }
+
+    /// <summary>
+    /// A display filter: while enabled, it hides the nodes of one object type.
+    /// </summary>
+    public class ObjectTypeFilterItem : IFilterItem
+    {
+        private readonly ObjectType mObjectType;
+        private bool mEnabled;
+
+        internal ObjectTypeFilterItem(ObjectType objectType)
+        {
+            mObjectType = objectType;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public bool Enabled
+        {
+            get { return mEnabled; }
+            set
+            {
+                if (mEnabled != value)
+                {
+                    mEnabled = value;
+                    var handler = PropertyChanged;
+                    if (handler != null)
+                    {
+                        handler(this, new PropertyChangedEventArgs("Enabled"));
+                    }
+                }
+            }
+        }
+
+        public bool Filter(TraversalNode node)
+        {
+            var sceneNode = node as SceneNode;
+            return sceneNode != null && sceneNode.ObjectType == mObjectType;
+        }
     }
 
     /// <summary>

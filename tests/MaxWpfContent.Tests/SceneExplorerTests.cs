@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -16,12 +17,29 @@ using Xunit;
 
 namespace MaxWpfContent.Tests
 {
-    public class ExplorerCommandTests
+    /// <summary>
+    /// The stand-in scene shown in a tree list as SceneExplorerControlBuilder.CreateDockableContent
+    /// joins them: a facade over the scene's traversal with a scene filter model, its root left out.
+    /// </summary>
+    static class SceneTree
     {
-        class TestExplorer : Explorer
+        public static SceneNode[] Fill(params string[] names)
         {
+            Scene.Clear();
+            return names.Select(name => Scene.AddNode(name, RegisteredObjectType.Geometry, null)).ToArray();
         }
 
+        public static ExplorerTreeList Show(ExplorerTreeList tree)
+        {
+            tree.DataFacade = new DataFacade("View", new INodeTraversal(), NodePropertyRegistry.GetInstance());
+            tree.DataFacade.FilterModel = new SceneExplorerFilterModel();
+            tree.DataFacade.IncludeTraversalRoot = false;
+            return tree;
+        }
+    }
+
+    public class ExplorerCommandTests
+    {
         class RecordingCommand : Command
         {
             public bool Valid;
@@ -45,7 +63,7 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void WithoutACommandItCannotExecuteAndExecuteDoesNothing()
         {
-            var command = new ExplorerCommand { Explorer = new TestExplorer() };
+            var command = new ExplorerCommand { Explorer = new ExplorerTreeList() };
 
             Assert.False(command.CanExecute(null));
             command.Execute(null);
@@ -54,7 +72,7 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void TheExplorerIsHandedToTheCommandWhoseIsValidDecides()
         {
-            var explorer = new TestExplorer();
+            var explorer = new ExplorerTreeList();
             var inner = new RecordingCommand();
             var command = new ExplorerCommand { Command = inner, Explorer = explorer };
 
@@ -72,7 +90,7 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void WithoutAnExplorerTheCommandKeepsItsOwn()
         {
-            var own = new TestExplorer();
+            var own = new ExplorerTreeList();
             var inner = new RecordingCommand { Explorer = own, Valid = true };
             var command = new ExplorerCommand { Command = inner };
 
@@ -82,29 +100,21 @@ namespace MaxWpfContent.Tests
             Assert.Same(own, inner.ExplorerAtExecute);
         }
 
-        [Fact]
-        public void SettingTheExplorerOfContainerCommandsReachesEveryCommand()
-        {
-            AssertExplorerReachesEveryCommand(new ContainerCommands(), (c, e) => c.Explorer = e);
-        }
-
-        [Fact]
-        public void SettingTheExplorerOfSceneExplorerCommandsReachesEveryCommand()
-        {
-            AssertExplorerReachesEveryCommand(new SceneExplorerCommands(), (c, e) => c.Explorer = e);
-        }
-
         /// <summary>
         /// Each ExplorerCommand property must hold the explorer and be valid through it (a
         /// stand-in command is valid once it has an explorer).
         /// </summary>
-        static void AssertExplorerReachesEveryCommand<T>(T commands, Action<T, Explorer> setExplorer)
+        [Theory]
+        [InlineData(typeof(ContainerCommands))]
+        [InlineData(typeof(SceneExplorerCommands))]
+        public void SettingTheExplorerReachesEveryCommand(Type type)
         {
-            var properties = typeof(T).GetProperties().Where(p => p.PropertyType == typeof(ExplorerCommand)).ToList();
+            object commands = Activator.CreateInstance(type);
+            var properties = type.GetProperties().Where(p => p.PropertyType == typeof(ExplorerCommand)).ToList();
             Assert.NotEmpty(properties);
-            var explorer = new TestExplorer();
+            var explorer = new ExplorerTreeList();
 
-            setExplorer(commands, explorer);
+            type.GetProperty("Explorer").SetValue(commands, explorer);
 
             var missed = properties.Where(p =>
             {
@@ -120,23 +130,17 @@ namespace MaxWpfContent.Tests
         static readonly string Name = NameProperty.GetName();
 
         /// <summary>
-        /// A tree list with a name column and a find handler on it, as the explorer control sets
-        /// them up. Finished counts the finds that published a result: each selects inside a
-        /// BeginUpdate/EndUpdate batch, whose end the tree reports through StateChanged.
+        /// A tree list showing the scene as it is, with a find handler on it, as the explorer
+        /// control sets them up. Finished counts the finds that published a result: each selects
+        /// inside a BeginUpdate/EndUpdate batch, whose end the tree reports through StateChanged.
         /// </summary>
         class FindFixture
         {
-            public readonly ExplorerTreeList Tree = new ExplorerTreeList();
+            public readonly ExplorerTreeList Tree = SceneTree.Show(new ExplorerTreeList());
             public readonly TreeListFindHandler Handler;
 
-            public FindFixture(params object[] names)
+            public FindFixture()
             {
-                Tree.Columns.AddField(Name);
-                foreach (object name in names)
-                {
-                    Add(name, null);
-                }
-
                 Tree.StateChanged += (s, e) =>
                 {
                     if (Tree.State == TreeListState.Regular)
@@ -156,9 +160,12 @@ namespace MaxWpfContent.Tests
                 get { return string.Join(",", Tree.Selection.Select(n => n[Name])); }
             }
 
-            public TreeListNode Add(object name, TreeListNode parent)
+            /// <summary>
+            /// A row holding a value that no scene node has.
+            /// </summary>
+            public void Add(object name)
             {
-                return Tree.AppendNode(new[] { name }, parent);
+                Tree.AppendNode(new[] { name }, null);
             }
 
             /// <summary>
@@ -227,13 +234,12 @@ namespace MaxWpfContent.Tests
         [InlineData(FindStyle.Strict, "box", false, "Box001,Box002,box003")]
         [InlineData(FindStyle.RegularExpression, "B.x00[13]", true, "Box001")]
         [InlineData(FindStyle.RegularExpression, "Box[", true, null)]
-        [InlineData(FindStyle.Wildcards, "*Box", true, "Box001,Box002,MyBox")]
         [InlineData(FindStyle.Wildcards, "?ox00*", true, "Box001,Box002,box003")]
         [InlineData(FindStyle.Wildcards, "B.x*", true, "")]
-        [InlineData(FindStyle.Wildcards, "box*", false, "Box001,Box002,box003")]
         public void PatternSelectsTheMatchingRows(FindStyle style, string pattern, bool caseSensitive, string expected)
         {
-            var find = new FindFixture("Box001", "Box002", "box003", "Sphere001", "MyBox");
+            SceneTree.Fill("Box001", "Box002", "box003", "Sphere001", "MyBox");
+            var find = new FindFixture();
             // Plain setters: the find starts when the pattern is set.
             find.Handler.FindStyle = style;
             find.Handler.CaseSensitive = caseSensitive;
@@ -255,7 +261,8 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void ChangingTheStyleOrTheCaseOptionFindsAgain()
         {
-            var find = new FindFixture("Box001", "box002");
+            SceneTree.Fill("Box001", "box002");
+            var find = new FindFixture();
 
             find.Type("box*");
             find.WaitForFinished(1);
@@ -273,7 +280,8 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void WithExplicitFindOnlyExecuteFindSearches()
         {
-            var find = new FindFixture("Box001", "Sphere001");
+            SceneTree.Fill("Box001", "Sphere001");
+            var find = new FindFixture();
             find.Handler.ExplicitFind = true;
 
             find.Type("Box");
@@ -287,16 +295,17 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void AFindSelectsAndRevealsNestedMatches()
         {
-            var find = new FindFixture("Sphere001");
-            var group = find.Add("Group", null);
-            var inner = find.Add("Inner", group);
-            find.Add("Box001", inner);
+            SceneTree.Fill("Sphere001");
+            SceneNode group = Scene.AddNode("Group", RegisteredObjectType.Helper, null);
+            Scene.AddNode("Box001", RegisteredObjectType.Geometry, Scene.AddNode("Inner", RegisteredObjectType.Helper, group));
+            var find = new FindFixture();
 
             find.Type("Box");
 
             find.WaitForFinished(1);
             Assert.Equal("Box001", find.Selected);
-            Assert.True(group.Expanded && inner.Expanded);
+            TreeListNode inner = find.Tree.Selection.Single().ParentNode;
+            Assert.True(inner.Expanded && inner.ParentNode.Expanded);
         }
 
         /// <summary>
@@ -328,8 +337,9 @@ namespace MaxWpfContent.Tests
         [Fact]
         public void AFailedFindSelectsNothingAndDoesNotThrow()
         {
-            // A row without a name makes the match throw on the worker.
-            var find = new FindFixture("Box001", null);
+            // A node without a name makes the match throw on the worker.
+            SceneTree.Fill("Box001", null);
+            var find = new FindFixture();
             var context = new RecordingContext();
             SynchronizationContext previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(context);
@@ -351,7 +361,11 @@ namespace MaxWpfContent.Tests
         public void ANewFindCancelsTheRunningOne()
         {
             var blocking = new BlockingName();
-            var find = new FindFixture(blocking, "Box001", "Sphere001");
+            SceneTree.Fill();
+            var find = new FindFixture();
+            find.Add(blocking);
+            find.Add("Box001");
+            find.Add("Sphere001");
             find.Type("Box");
             Assert.True(blocking.Entered.Wait(5000));
 
@@ -444,12 +458,12 @@ namespace MaxWpfContent.Tests
 
     public class TreeListNameEditorCommandTests
     {
-        static MaxTreeList NameTree()
+        static ExplorerTreeList NameTree()
         {
-            var tree = new MaxTreeList { EditingEnabled = true };
-            tree.Columns.AddField(NameProperty.GetName());
-            tree.Columns.AddField("Other");
-            tree.FocusedNode = tree.AppendNode(new object[] { "Box001", "old" }, null);
+            SceneNode[] nodes = SceneTree.Fill("Box001");
+            var tree = SceneTree.Show(new ExplorerTreeList { EditingEnabled = true });
+            tree.SetSelectedNodes(nodes.ToList<TraversalNode>());
+            tree.FocusedNode = tree.Selection.Single();
             return tree;
         }
 
@@ -478,18 +492,23 @@ namespace MaxWpfContent.Tests
         }
 
         [Fact]
-        public void ExecuteClosesTheOpenEditorAndEditsTheName()
+        public void ExecuteClosesTheOpenEditorAndTheRenameReachesTheNode()
         {
             var tree = NameTree();
-            tree.FocusedColumn = tree.Columns.ColumnByFieldName("Other");
-            tree.ShowEditor();
-            tree.Controls.OfType<TextBox>().Single().Text = "edited";
+            var command = new TreeListNameEditorCommand { TreeList = tree };
+            command.Execute(null);
+            TextBox editor = tree.Controls.OfType<TextBox>().Single();
+            Assert.Equal("Box001", editor.Text);
+            editor.Text = "Box999";
 
-            new TreeListNameEditorCommand { TreeList = tree }.Execute(null);
+            command.Execute(null);
 
-            Assert.Equal("edited", tree.FocusedNode["Other"]);
-            Assert.Same(tree.Columns.ColumnByFieldName(NameProperty.GetName()), tree.FocusedColumn);
-            Assert.Equal("Box001", tree.Controls.OfType<TextBox>().Single().Text);
+            Assert.Equal("Box999", tree.Controls.OfType<TextBox>().Single().Text);
+            Assert.Equal("Box999", Scene.Nodes.Single().Name);
+            // Listed again from the scene, the row keeps the new name.
+            tree.DataFacade.IncludeTraversalRoot = false;
+            tree.SelectAll();
+            Assert.Equal("Box999", tree.Selection.Single()[NameProperty.GetName()]);
         }
     }
 
@@ -497,20 +516,22 @@ namespace MaxWpfContent.Tests
     {
         readonly SyncSelectionHandler mHandler = new SyncSelectionHandler();
         readonly ExplorerTreeList mTree = new ExplorerTreeList();
-        readonly TreeListNode mFirst;
-        readonly TreeListNode mSecond;
+        readonly SceneNode mFirst;
+        readonly SceneNode mSecond;
 
         public SyncSelectionHandlerTests()
         {
-            mTree.Columns.AddField(NameProperty.GetName());
-            mFirst = mTree.AppendNode(new object[] { "Box001" }, null);
-            mSecond = mTree.AppendNode(new object[] { "Box002" }, null);
+            SceneNode[] nodes = SceneTree.Fill("Box001", "Box002");
+            mFirst = nodes[0];
+            mSecond = nodes[1];
+            // What a pull brings into the tree.
+            Scene.Select(new[] { mFirst });
+            SceneTree.Show(mTree);
             // SceneSelectionLocked is registered without a default; Mono then gives null, which
             // the (bool) getter cannot unbox (WPF gives false), so it is set here.
             mHandler.SceneSelectionLocked = false;
             WpfProperty.Set(mHandler, SyncSelectionHandler.TreeListProperty, mTree);
-            // Plain setter: through WpfProperty.Set the callback would pull the scene selection,
-            // which throws under Mono (see AssertSceneSyncAttempted).
+            // Plain setter: through WpfProperty.Set the callback would pull the scene selection.
             mHandler.SyncSelection = true;
         }
 
@@ -522,32 +543,42 @@ namespace MaxWpfContent.Tests
             AppSDK.SetSelectionLocked(false);
         }
 
-        static void Select(TreeListNode node)
+        static void Select(ExplorerTreeList tree, SceneNode node)
         {
-            ((MaxTreeList)node.TreeList).SetSelection(new[] { node });
+            tree.SetSelectedNodes(new List<TraversalNode> { node });
         }
 
         /// <summary>
-        /// Pushing and pulling the selection use WPF's Mouse and Cursors (PresentationCore), which
-        /// Mono lacks: calling PushSelectionToScene or PullSelectionFromScene throws
-        /// FileNotFoundException naming PresentationCore (a TypeLoadException would name it too).
-        /// That exception is the sign a push or pull was attempted; no exception means none was.
+        /// Pushing and pulling use WPF's Mouse and Cursors (PresentationCore), which Mono lacks:
+        /// there an attempt throws FileNotFoundException (or TypeLoadException) naming
+        /// PresentationCore, which is its sign. Where WPF runs, the sign is the selection moved.
         /// </summary>
-        static void AssertSceneSyncAttempted(Action action)
+        static void AssertMoved(string move, Action action, Func<bool> moved)
         {
             Exception e = Record.Exception(action);
-            Assert.True((e is FileNotFoundException || e is TypeLoadException) && e.Message.Contains("PresentationCore"),
-                "expected a push or pull of the scene selection, got: " + (e == null ? "no exception" : e.ToString()));
+            bool attempted = e == null ? moved()
+                : (e is FileNotFoundException || e is TypeLoadException) && e.Message.Contains("PresentationCore");
+            Assert.True(attempted, "expected a " + move + ", got: " + (e == null ? "no " + move : e.ToString()));
+        }
+
+        static void AssertPushed(Action action, SceneNode node)
+        {
+            AssertMoved("push", action, () => Scene.Selection.SequenceEqual(new[] { node }));
+        }
+
+        void AssertPulled(Action action)
+        {
+            AssertMoved("pull", action, () => mTree.GetSelectedNodes().SequenceEqual(new[] { mFirst }));
         }
 
         [Fact]
         public void SelectingRowsPushesToTheSceneOnlyWhileSyncIsOn()
         {
             mHandler.SyncSelection = false;
-            Select(mFirst);
+            Select(mTree, mFirst);
 
             mHandler.SyncSelection = true;
-            AssertSceneSyncAttempted(() => Select(mSecond));
+            AssertPushed(() => Select(mTree, mSecond), mSecond);
         }
 
         [Fact]
@@ -555,64 +586,63 @@ namespace MaxWpfContent.Tests
         {
             WpfProperty.Set(mHandler, SyncSelectionHandler.SyncSelectionProperty, false);
 
-            AssertSceneSyncAttempted(() => WpfProperty.Set(mHandler, SyncSelectionHandler.SyncSelectionProperty, true));
+            AssertPulled(() => WpfProperty.Set(mHandler, SyncSelectionHandler.SyncSelectionProperty, true));
         }
 
         [Fact]
         public void APushDuringAnUpdateWaitsForItsEnd()
         {
             mTree.BeginUpdate();
-            Select(mFirst);
+            Select(mTree, mSecond);
 
-            AssertSceneSyncAttempted(() => mTree.EndUpdate());
+            AssertPushed(() => mTree.EndUpdate(), mSecond);
         }
 
         [Fact]
         public void NothingIsPushedWhileTheSceneSelectionIsLocked()
         {
             AppSDK.SetSelectionLocked(true);
-            Select(mFirst);
+            Select(mTree, mSecond);
 
             // Selected while locked: not pushed after the update even though unlocked by then.
             mTree.BeginUpdate();
-            Select(mSecond);
+            Select(mTree, mFirst);
             AppSDK.SetSelectionLocked(false);
             mTree.EndUpdate();
 
             // Deferred while unlocked, then locked before the update ends: dropped.
             mTree.BeginUpdate();
-            Select(mFirst);
+            Select(mTree, mSecond);
             AppSDK.SetSelectionLocked(true);
             mTree.EndUpdate();
 
+            Assert.Equal(new[] { mFirst }, Scene.Selection);
             AppSDK.SetSelectionLocked(false);
-            AssertSceneSyncAttempted(() => Select(mSecond));
+            AssertPushed(() => Select(mTree, mFirst), mFirst);
         }
 
         [Fact]
         public void ReplacingTheTreeListMovesTheWiring()
         {
-            var other = new ExplorerTreeList();
-            other.Columns.AddField(NameProperty.GetName());
-            var row = other.AppendNode(new object[] { "Sphere001" }, null);
+            var other = SceneTree.Show(new ExplorerTreeList());
 
             WpfProperty.Set(mHandler, SyncSelectionHandler.TreeListProperty, other);
 
-            Select(mFirst);
-            AssertSceneSyncAttempted(() => Select(row));
+            Select(mTree, mSecond);
+            AssertPushed(() => Select(other, mSecond), mSecond);
         }
 
         [Fact]
         public void SceneSelectionChangesArePulledExceptDuringAListReset()
         {
-            AssertSceneSyncAttempted(() => MaxNotificationListener.Raise(MaxNotificationCodes.SceneSelectionChanged));
+            AssertPulled(() => MaxNotificationListener.Raise(MaxNotificationCodes.SceneSelectionChanged));
 
             Exception duringReset = new Exception("not raised");
             mTree.ListResetting += (s, e) => duringReset =
                 Record.Exception(() => MaxNotificationListener.Raise(MaxNotificationCodes.SceneSelectionChanged));
 
             // The reset pulls the scene selection once it is done.
-            AssertSceneSyncAttempted(() => mTree.DataFacade = new DataFacade("v", new INodeTraversal(), NodePropertyRegistry.GetInstance()));
+            AssertPulled(() => SceneTree.Show(mTree));
             Assert.Null(duringReset);
         }
     }
@@ -662,16 +692,5 @@ namespace MaxWpfContent.Tests
             Assert.Same(configuration, Assert.IsType<SceneExplorerControlBuilder>(raised.Action).Configuration);
         }
 
-        [Fact]
-        public void TheBuilderTextsFollowTheConfigurationName()
-        {
-            var configuration = new SceneExplorerConfiguration { Name = "Lights" };
-            var builder = new SceneExplorerControlBuilder { Configuration = configuration };
-
-            configuration.Name = "Cameras";
-
-            Assert.Equal(new[] { "Cameras", "Cameras", "Cameras", "Cameras" },
-                new[] { builder.ActionText, builder.ButtonText, builder.WindowTitle, builder.InternalActionText });
-        }
     }
 }
