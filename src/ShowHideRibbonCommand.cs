@@ -150,7 +150,14 @@ namespace MaxWpfContent
             // Goes through CanExecute so RibbonAction is resolved first; a missing ribbon action
             // makes this a no-op.
             if (CanExecute(parameter))
+            {
                 RibbonAction.Execute();
+                // Shown through the launch action: the ribbon of the content it created is the
+                // main ribbon.
+                MaxRibbonUserControlBuilder builder = MaxRibbonUserControlBuilder.GetInstanceOfAction();
+                if (IsShowing() && builder.LastContentCreated != null)
+                    EnsureMainRibbon(builder);
+            }
         }
         #endregion
 

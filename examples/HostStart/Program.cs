@@ -6,13 +6,20 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 using ManagedServices;
+using ManagedServices.ViewportTabs;
+using ManagedServices.Workspaces;
+using SceneExplorer;
 using UiViewModels.Actions;
+using UiViewModels.Actions.DockStates;
 
 namespace HostStart
 {
     static class Program
     {
         const uint ContextId = 1;
+
+        // Registered actions: the action and its item in the host's action table.
+        static readonly List<KeyValuePair<ICuiAction, MaxActionItem>> sRegistered = new List<KeyValuePair<ICuiAction, MaxActionItem>>();
 
         // Usage: HostStart <root folder> [<internal action text> [<parameter>]]
         [STAThread]
@@ -24,73 +31,136 @@ namespace HostStart
                 return 2;
             }
             PathSDK.Root = args[0];
+            SeedHostState();
 
-            // Load the plug-in, then finish start-up (this posts the actions overlay).
+            // Load the plug-in, hand its action items to the host's action table, then finish
+            // start-up (this posts the actions overlay onto the registered items).
             MaxWpfContent.Main.AssemblyMain();
+            MaxActionItemResolver.RegisterContext(ContextId, "MaxWpfContent");
+            foreach (ICuiAction action in CollectActions(typeof(MaxWpfContent.Main).Assembly))
+                Register(action);
+            MenuManager.Instance = new MenuManager(CreateMainMenu(), null);
             MaxNotificationListener.Raise(MaxNotificationCodes.MaxStartup);
 
-            // Collect the action items and hand them to the host's action table.
-            List<ICuiAction> actions = CollectActions(typeof(MaxWpfContent.Main).Assembly);
-            MaxActionItemResolver.RegisterContext(ContextId, "MaxWpfContent");
-            foreach (ICuiAction action in actions.ToList())
-            {
-                try
-                {
-                    MaxActionItemResolver.RegisterCuiAction(ContextId, action);
-                }
-                catch (Exception e)
-                {
-                    // One failing action does not stop the host: a type that only its creator
-                    // sets up, such as a scene explorer builder without its view, is left out.
-                    Console.Error.WriteLine(action.GetType().Name + " left out: " + e.Message);
-                    actions.Remove(action);
-                }
-            }
-            foreach (ICuiAction action in actions)
+            foreach (ICuiAction action in sRegistered.Select(r => r.Key))
                 Console.WriteLine(action.InternalCategory + "\t" + action.InternalActionText);
 
-            // Run the chosen action, or dock its content in a window.
-            if (args.Length > 1)
+            // Run the chosen action, or dock its content in a window; shut down as the host does.
+            ICuiAction chosen = args.Length > 1 ? sRegistered.Select(r => r.Key).First(a => a.InternalActionText == args[1]) : null;
+            if (chosen is ICuiDockableContent)
             {
-                ICuiAction chosen = actions.First(a => a.InternalActionText == args[1]);
-                if (chosen is ICuiDockableContent)
-                    ShowDocked((ICuiDockableContent)chosen);
-                else
-                    ((ICommand)chosen).Execute(args.Length > 2 ? args[2] : null);
+                ShowDocked((ICuiDockableContent)chosen);
+                return 0;
             }
-
-            // Shut down as the host does.
-            MaxNotificationListener.Raise(MaxNotificationCodes.MaxShutdown);
-            MaxNotificationListener.Raise(MaxInternalNotificationCodes.WriteActionsOverlayFile);
+            if (chosen != null)
+                ((ICommand)chosen).Execute(args.Length > 2 ? args[2] : null);
+            Shutdown();
             return 0;
         }
 
-        // Docks the content in a window and runs the dispatcher until the window closes.
+        // The host's state that the jobs compute from.
+        static void SeedHostState()
+        {
+            // One workspace, which the host makes the active one.
+            WorkspaceSynch.AddHostWorkspace("Default", "Default");
+            // The primary screen as the one visible view panel, and two viewport layouts.
+            System.Drawing.Rectangle screen = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
+            AppSDK.VisibleViewPanelScreenPositions.Add(new Rect(screen.X, screen.Y, screen.Width, screen.Height));
+            ViewportSynch.Layouts.Add("Single View");
+            ViewportSynch.Layouts.Add("Four Views");
+
+            // The scene: a group of two boxes, one of them selected, and a sphere.
+            SceneNode group = Scene.AddNode("Group001", RegisteredObjectType.Helper, null);
+            SceneNode box = Scene.AddNode("Box001", RegisteredObjectType.Geometry, group);
+            Scene.AddNode("Box002", RegisteredObjectType.Geometry, group);
+            Scene.AddNode("Sphere001", RegisteredObjectType.Geometry, null);
+            Scene.Select(new[] { box });
+
+            // One scene explorer view: the Name column, the menu and the find, selection and
+            // display tool bars, with editing on.
+            var view = new SceneExplorerConfiguration { Name = "Scene Explorer", MenuShown = true, EditingEnabled = true };
+            view.FindToolBar.Visible = view.SelectionToolBar.Visible = view.DisplayToolBar.Visible = true;
+            view.VisibleColumns.Add(new ColumnConfiguration { FieldName = NameProperty.GetName(), VisibleWidth = 200 });
+            ConfigurationManager.Instance.Configurations.Add(view);
+        }
+
+        // A main menu of one submenu: the first three registered actions, a separator, two more.
+        static Menu CreateMainMenu()
+        {
+            Menu items = new Menu();
+            foreach (MaxActionItem actionItem in sRegistered.Take(3).Select(r => r.Value))
+                items.AddItem(new MenuItem { ActionItem = actionItem });
+            items.AddItem(new MenuItem { IsSeparator = true });
+            foreach (MaxActionItem actionItem in sRegistered.Skip(3).Take(2).Select(r => r.Value))
+                items.AddItem(new MenuItem { ActionItem = actionItem });
+            Menu mainMenu = new Menu();
+            mainMenu.AddItem(new MenuItem { Title = "MaxWpfContent", SubMenu = items });
+            return mainMenu;
+        }
+
+        static void Register(ICuiAction action)
+        {
+            try
+            {
+                sRegistered.Add(new KeyValuePair<ICuiAction, MaxActionItem>(action, MaxActionItemResolver.RegisterCuiAction(ContextId, action)));
+            }
+            catch (ArgumentException e)
+            {
+                // The table keeps one action per identity, as the host's does.
+                Console.Error.WriteLine(action.GetType().Name + " left out: " + e.Message);
+            }
+        }
+
+        static void Shutdown()
+        {
+            MaxNotificationListener.Raise(MaxNotificationCodes.MaxShutdown);
+            MaxNotificationListener.Raise(MaxInternalNotificationCodes.WriteActionsOverlayFile);
+        }
+
+        // Docks the content on the first side it allows and runs the dispatcher until the window
+        // closes; shutdown is raised while the content is still alive.
         static void ShowDocked(ICuiDockableContent dockable)
         {
-            Window window = new Window { Title = dockable.WindowTitle, Content = dockable.CreateDockableContent() };
+            object content = dockable.CreateDockableContent();
+            dockable.SetContentDockMode(content, new[] { Dock.Top, Dock.Left, Dock.Right, Dock.Bottom }.First(d => dockable.DockingModes.HasFlag(d)));
+            Window window = new Window { Title = dockable.WindowTitle, Content = content };
+            window.Closing += (sender, e) => Shutdown();
             new Application().Run(window);
         }
 
         // Every concrete ICuiAction type (from GetInstanceOfAction, else its parameterless
-        // constructor), plus what every ICuiActionCreator returns.
+        // constructor) that no ICuiActionCreator makes, then what each creator returns; a
+        // creator's Instance is used where it has one, and the actions it announces later
+        // through ActionItemCreated are registered too.
         static List<ICuiAction> CollectActions(Assembly assembly)
         {
-            List<ICuiAction> actions = new List<ICuiAction>();
             Type[] types = assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters).ToArray();
-            foreach (Type type in types.Where(t => typeof(ICuiAction).IsAssignableFrom(t)))
+            List<ICuiAction> created = new List<ICuiAction>();
+            foreach (Type type in types.Where(t => typeof(ICuiActionCreator).IsAssignableFrom(t)))
             {
-                BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic;
+                PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static);
+                object creator = instance != null ? instance.GetValue(null) : Activator.CreateInstance(type, true);
+                EventInfo announced = type.GetEvent("ActionItemCreated");
+                if (announced != null)
+                    announced.AddEventHandler(creator, new EventHandler<ActionItemEventArgs>((sender, e) => Register(e.Action)));
+                created.AddRange(((ICuiActionCreator)creator).BatchCreateActionItems());
+            }
+
+            // The ribbon builder comes first: the horizontal builder, from another version, has
+            // the same identity, and the ribbon commands resolve this one.
+            List<ICuiAction> actions = new List<ICuiAction>();
+            BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (Type type in types.Where(t => typeof(ICuiAction).IsAssignableFrom(t) && !created.Any(a => a.GetType() == t))
+                .OrderBy(t => t != typeof(MaxWpfContent.MaxRibbonUserControlBuilder)))
+            {
                 MethodInfo getInstance = type.GetMethod("GetInstanceOfAction", flags | BindingFlags.Static, null, Type.EmptyTypes, null);
                 if (getInstance != null)
                     actions.Add((ICuiAction)getInstance.Invoke(null, null));
                 else if (type.GetConstructor(flags | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
                     actions.Add((ICuiAction)Activator.CreateInstance(type, true));
             }
-            foreach (Type type in types.Where(t => typeof(ICuiActionCreator).IsAssignableFrom(t)))
-                actions.AddRange(((ICuiActionCreator)Activator.CreateInstance(type, true)).BatchCreateActionItems());
             // GetInstanceOfAction returns null, e.g. for the ribbon when ribbon support is off.
-            return actions.Where(a => a != null).ToList();
+            return actions.Concat(created).Where(a => a != null).ToList();
         }
     }
 }

@@ -232,6 +232,8 @@ namespace ManagedServices
             public string Name;
             public uint Id;
             public readonly List<MaxActionItem> Items = new List<MaxActionItem>();
+            // Internal category and internal text of each action registered by RegisterCuiAction.
+            public readonly HashSet<Tuple<string, string>> ActionIdentities = new HashSet<Tuple<string, string>>();
         }
 
         private static readonly object sLock = new object();
@@ -278,6 +280,8 @@ namespace ManagedServices
         /// Execute(null) when enabled, is enabled by CanExecute(null) and checked by IsChecked
         /// (for CuiActionCommandAdapter). A dockable content action toggles whether the host
         /// shows it: showing calls CreateDockableContent, and IsChecked reports the shown state.
+        /// As a host's action table, a context holds one action per internal category and
+        /// internal text: a second one is refused with an ArgumentException.
         /// </summary>
         public static MaxActionItem RegisterCuiAction(uint contextId, ICuiAction action)
         {
@@ -321,6 +325,8 @@ namespace ManagedServices
             lock (sLock)
             {
                 Context context = FindContext(contextId);
+                if (!context.ActionIdentities.Add(Tuple.Create(action.InternalCategory, action.InternalActionText)))
+                    throw new ArgumentException("An action with this internal category and internal text is already registered.", "action");
                 uint id = context.Items.Where(i => !i.IsMacro).Select(i => i.Id + 1).DefaultIfEmpty(1u).Max();
                 MaxActionItem item = new MaxActionItem(id, contextId, action.ActionText, action.Category,
                     execute, isChecked, isEnabled, isVisible);

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using UiViewModels.ViewportTabs;
 using UiViewModels.Workspaces;
 
 namespace ManagedServices.Workspaces
@@ -164,8 +165,19 @@ namespace ManagedServices.ViewportTabs
     /// </summary>
     public class ViewportSynch
     {
+        private static readonly List<object> sLayouts = new List<object>();
+
         // Kept as object so the class loads where the WPF framework types are absent.
         private object mControl;
+
+        /// <summary>
+        /// Stand-in only: the host's viewport layouts, which a run gives; ConfigureControl shows
+        /// them as the control's tabs.
+        /// </summary>
+        public static List<object> Layouts
+        {
+            get { return sLayouts; }
+        }
 
         /// <summary>The control showing the tabs.</summary>
         public FrameworkElement Control
@@ -183,13 +195,17 @@ namespace ManagedServices.ViewportTabs
         }
 
         /// <summary>
-        /// Prepares Control for the host's viewports (host effect; the stand-in only checks that
-        /// a control was given).
+        /// Prepares Control for the host's viewports: its view model (the DataContext) gets the
+        /// host's layouts as its views.
         /// </summary>
         public void ConfigureControl()
         {
             if (mControl == null)
                 throw new InvalidOperationException("Control must be set before ConfigureControl.");
+
+            Viewports viewports = (Viewports)Control.DataContext;
+            foreach (object layout in sLayouts)
+                viewports.Views.Add(layout);
         }
     }
 }
