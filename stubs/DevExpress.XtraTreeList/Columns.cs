@@ -179,8 +179,8 @@ namespace DevExpress.XtraTreeList.Columns
     }
 
     /// <summary>
-    /// The columns of a tree list. CollectionChanged reports Add and Remove for one column and
-    /// Refresh when all are cleared.
+    /// The columns of a tree list. CollectionChanged reports Add for one column and Refresh when
+    /// all are cleared.
     /// </summary>
     public class TreeListColumnCollection : IEnumerable<TreeListColumn>
     {
@@ -220,22 +220,6 @@ namespace DevExpress.XtraTreeList.Columns
             OnCollectionChanged(new CollectionChangeEventArgs(CollectionChangeAction.Add, column));
             mTreeList.RefreshView();
             return column;
-        }
-
-        public void Remove(TreeListColumn column)
-        {
-            if (column == null || !mColumns.Contains(column))
-            {
-                return;
-            }
-
-            bool wasVisible = column.Visible;
-            mColumns.Remove(column);
-            MoveVisible(column, -1);
-            column.TreeList = null;
-            column.VisibleIndex = wasVisible ? 0 : -1;
-            mTreeList.OnColumnRemoved(column);
-            OnCollectionChanged(new CollectionChangeEventArgs(CollectionChangeAction.Remove, column));
         }
 
         public void Clear()

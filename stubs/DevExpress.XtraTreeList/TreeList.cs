@@ -354,11 +354,6 @@ namespace DevExpress.XtraTreeList
             return result;
         }
 
-        internal List<TreeListNode> RootNodes
-        {
-            get { return mRootNodes; }
-        }
-
         internal void RaiseColumnChanged(TreeListColumn column)
         {
             var handler = ColumnChanged;

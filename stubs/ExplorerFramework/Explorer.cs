@@ -57,7 +57,6 @@ namespace ExplorerFramework
     /// </summary>
     public class DataFacade
     {
-        private readonly string mName;
         private readonly IEnumerable<TraversalNode> mTraversal;
         private readonly ITypedList mProperties;
         private List<TraversalNode> mNodes;
@@ -66,7 +65,6 @@ namespace ExplorerFramework
 
         public DataFacade(string name, IEnumerable<TraversalNode> traversal, ITypedList properties)
         {
-            mName = name;
             mTraversal = traversal;
             mProperties = properties;
         }
@@ -103,9 +101,9 @@ namespace ExplorerFramework
             }
         }
 
-        public string KeyFieldName { get; set; }
+        public string KeyFieldName { get; private set; }
 
-        public string ParentFieldName { get; set; }
+        public string ParentFieldName { get; private set; }
 
         public PropertyDescriptorCollection GetItemProperties()
         {
@@ -129,11 +127,6 @@ namespace ExplorerFramework
         public void ReleaseTraversalNodes()
         {
             mNodes = null;
-        }
-
-        public override string ToString()
-        {
-            return mName;
         }
 
         private void HandleFilterModelChanged(object sender, PropertyChangedEventArgs e)

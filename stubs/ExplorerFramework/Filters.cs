@@ -131,15 +131,11 @@ namespace ExplorerFramework
     }
 
     /// <summary>
-    /// Compares a node's property value with a reference value; the node is excluded when the
-    /// comparison fails.
+    /// A filter item whose properties report their changes.
     /// </summary>
-    public class ConditionFilterItem : IFilterItem
+    public abstract class FilterItem : IFilterItem
     {
-        private bool mEnabled = true;
-        private PropertyDescriptor mProperty;
-        private IExplorerComparison mComparison;
-        private object mReferenceValue;
+        private bool mEnabled;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -147,6 +143,39 @@ namespace ExplorerFramework
         {
             get { return mEnabled; }
             set { Set(ref mEnabled, value, "Enabled"); }
+        }
+
+        public abstract bool Filter(TraversalNode node);
+
+        protected void Set<T>(ref T field, T value, string propertyName)
+        {
+            if (Equals(field, value))
+            {
+                return;
+            }
+
+            field = value;
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+
+    /// <summary>
+    /// Compares a node's property value with a reference value; the node is excluded when the
+    /// comparison fails. A new condition is enabled.
+    /// </summary>
+    public class ConditionFilterItem : FilterItem
+    {
+        private PropertyDescriptor mProperty;
+        private IExplorerComparison mComparison;
+        private object mReferenceValue;
+
+        public ConditionFilterItem()
+        {
+            Enabled = true;
         }
 
         public PropertyDescriptor Property
@@ -167,7 +196,7 @@ namespace ExplorerFramework
             set { Set(ref mReferenceValue, value, "ReferenceValue"); }
         }
 
-        public bool Filter(TraversalNode node)
+        public override bool Filter(TraversalNode node)
         {
             if (Property == null || Comparison == null)
             {
@@ -175,21 +204,6 @@ namespace ExplorerFramework
             }
 
             return !Comparison.Compare(Property.GetValue(node), ReferenceValue);
-        }
-
-        private void Set<T>(ref T field, T value, string propertyName)
-        {
-            if (Equals(field, value))
-            {
-                return;
-            }
-
-            field = value;
-            var handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(propertyName));
-            }
         }
     }
 
@@ -244,9 +258,9 @@ namespace ExplorerFramework
 
     public class DecimalRange
     {
-        public decimal Minimum { get; set; }
+        public decimal Minimum { get; private set; }
 
-        public decimal Maximum { get; set; }
+        public decimal Maximum { get; private set; }
     }
 
     public class ColorTolerance
@@ -266,7 +280,6 @@ namespace ExplorerFramework
 
         private static readonly ComparisonRegistry sGeneralRegistry = CreateGeneralRegistry();
 
-        private readonly Dictionary<string, IExplorerComparison[]> mByPropertyName = new Dictionary<string, IExplorerComparison[]>();
         private readonly Dictionary<Type, IExplorerComparison[]> mByType = new Dictionary<Type, IExplorerComparison[]>();
 
         private ComparisonRegistry()
@@ -287,12 +300,12 @@ namespace ExplorerFramework
         }
 
         /// <summary>
-        /// The comparisons registered for this very property, or null when there are none.
+        /// The comparisons registered for this very property, or null when there are none; this
+        /// framework registers none by property.
         /// </summary>
         public IEnumerable<IExplorerComparison> GetComparisons(PropertyDescriptor property)
         {
-            IExplorerComparison[] result;
-            return mByPropertyName.TryGetValue(property.Name, out result) ? result : null;
+            return null;
         }
 
         /// <summary>

@@ -391,30 +391,18 @@ namespace SceneExplorer
     /// </summary>
     public class OpenContainerCommand : Command
     {
-        private readonly bool mOpen;
-
-        private OpenContainerCommand(bool open)
-        {
-            mOpen = open;
-        }
-
         public static Command CreateOpenContainerCommand()
         {
-            return new OpenContainerCommand(true);
+            return new OpenContainerCommand();
         }
 
         public static Command CreateCloseContainerCommand()
         {
-            return new OpenContainerCommand(false);
+            return new OpenContainerCommand();
         }
 
         public override void Execute()
         {
-        }
-
-        public override string ToString()
-        {
-            return mOpen ? "Open container" : "Close container";
         }
     }
 }

@@ -364,36 +364,16 @@ namespace SceneExplorer
     /// <summary>
     /// A display filter: while enabled, it hides the nodes of one object type.
     /// </summary>
-    public class ObjectTypeFilterItem : IFilterItem
+    public class ObjectTypeFilterItem : FilterItem
     {
         private readonly ObjectType mObjectType;
-        private bool mEnabled;
 
         internal ObjectTypeFilterItem(ObjectType objectType)
         {
             mObjectType = objectType;
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public bool Enabled
-        {
-            get { return mEnabled; }
-            set
-            {
-                if (mEnabled != value)
-                {
-                    mEnabled = value;
-                    var handler = PropertyChanged;
-                    if (handler != null)
-                    {
-                        handler(this, new PropertyChangedEventArgs("Enabled"));
-                    }
-                }
-            }
-        }
-
-        public bool Filter(TraversalNode node)
+        public override bool Filter(TraversalNode node)
         {
             var sceneNode = node as SceneNode;
             return sceneNode != null && sceneNode.ObjectType == mObjectType;
@@ -401,35 +381,14 @@ namespace SceneExplorer
     }
 
     /// <summary>
-    /// A filter that keeps only the members of a named selection set of the scene.
+    /// A filter that keeps only the members of a named selection set of the scene; the stand-in
+    /// scene has no selection sets, so no node is a member.
     /// </summary>
-    public class NamedSelectionSetFilterItem : IFilterItem
+    public class NamedSelectionSetFilterItem : FilterItem
     {
-        private readonly HashSet<TraversalNode> mMembers = new HashSet<TraversalNode>();
-        private bool mEnabled;
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public bool Enabled
+        public override bool Filter(TraversalNode node)
         {
-            get { return mEnabled; }
-            set
-            {
-                if (mEnabled != value)
-                {
-                    mEnabled = value;
-                    var handler = PropertyChanged;
-                    if (handler != null)
-                    {
-                        handler(this, new PropertyChangedEventArgs("Enabled"));
-                    }
-                }
-            }
-        }
-
-        public bool Filter(TraversalNode node)
-        {
-            return !mMembers.Contains(node);
+            return true;
         }
     }
 

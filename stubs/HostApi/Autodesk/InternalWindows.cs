@@ -32,10 +32,7 @@ namespace Autodesk.Internal.Windows
     {
         public RibbonHostWindowSizeEventArgs(Size size)
         {
-            Size = size;
         }
-
-        public Size Size { get; private set; }
     }
 
     /// <summary>

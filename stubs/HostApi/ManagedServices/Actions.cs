@@ -10,44 +10,23 @@ namespace ManagedServices
 {
     /// <summary>
     /// An icon held in the host's image lists: a small and a large list handle, each with the
-    /// index of this icon in it (-1 when the list has none).
+    /// index of this icon in it (-1 when the list has none). The stand-in host has no image
+    /// lists, so its items have no icons.
     /// </summary>
     public class MaxIcon
     {
-        private readonly int mSmallImageIndex;
-        private readonly int mLargeImageIndex;
-
-        /// <summary>
-        /// Stand-in only: the host creates icons from its image lists.
-        /// </summary>
-        public MaxIcon(IntPtr smallImageList, int smallImageIndex, IntPtr largeImageList, int largeImageIndex)
-        {
-            SmallImageList = smallImageList;
-            mSmallImageIndex = smallImageIndex;
-            LargeImageList = largeImageList;
-            mLargeImageIndex = largeImageIndex;
-        }
-
         public IntPtr SmallImageList { get; private set; }
 
         public IntPtr LargeImageList { get; private set; }
 
-        /// <summary>
-        /// Index of the icon in SmallImageList. The stand-in keeps one image for every state and
-        /// background.
-        /// </summary>
         public int GetSmallImageIndex(bool enabled, System.Drawing.Color background)
         {
-            return mSmallImageIndex;
+            return -1;
         }
 
-        /// <summary>
-        /// Index of the icon in LargeImageList. The stand-in keeps one image for every state and
-        /// background.
-        /// </summary>
         public int GetLargeImageIndex(bool enabled, System.Drawing.Color background)
         {
-            return mLargeImageIndex;
+            return -1;
         }
     }
 
@@ -147,8 +126,8 @@ namespace ManagedServices
         /// <summary>Null for a native item.</summary>
         public string MacroCategory { get; private set; }
 
-        /// <summary>Stand-in settable: whether the macro's script has been compiled.</summary>
-        public bool IsMacroCompiled { get; set; }
+        /// <summary>Whether the macro's script has been compiled; the stand-in compiles none.</summary>
+        public bool IsMacroCompiled { get; private set; }
 
         public string DescriptionText { get; private set; }
 
@@ -157,8 +136,8 @@ namespace ManagedServices
         /// <summary>Stand-in settable: the keyboard shortcut shown for the item.</summary>
         public string ShortcutString { get; set; }
 
-        /// <summary>Stand-in settable: the icon from the host's image lists; may be null.</summary>
-        public MaxIcon Icon { get; set; }
+        /// <summary>The icon from the host's image lists; null in the stand-in.</summary>
+        public MaxIcon Icon { get; private set; }
 
         // The values below start empty and are replaced by StoreActionItemProperties.
         public string TooltipKey { get; internal set; }

@@ -15,16 +15,9 @@ namespace ManagedServices
     public static class AppSDK
     {
         private static readonly object sLock = new object();
-        private static bool sAcceleratorsEnabled = true;
         private static int sSubObjectLevel;
         private static bool sSelectionLocked;
         private static readonly List<Rect> sVisibleViewPanels = new List<Rect>();
-
-        /// <summary>Stand-in only: whether the host runs without user interaction.</summary>
-        public static bool QuietMode { get; set; }
-
-        /// <summary>Stand-in only: whether the host supports the ribbon; on by default.</summary>
-        public static bool RibbonSupportEnabled { get; set; } = true;
 
         /// <summary>
         /// Stand-in only: screen rectangles of the visible view panels, in panel order.
@@ -40,30 +33,26 @@ namespace ManagedServices
             return IntPtr.Zero;
         }
 
+        /// <summary>Turns the host's keyboard accelerators on (host effect; none here).</summary>
         public static void EnableAccelerators()
         {
-            sAcceleratorsEnabled = true;
         }
 
+        /// <summary>Turns the host's keyboard accelerators off (host effect; none here).</summary>
         public static void DisableAccelerators()
         {
-            sAcceleratorsEnabled = false;
         }
 
-        /// <summary>Whether the host's keyboard accelerators are enabled.</summary>
-        public static bool AcceleratorsEnabled()
-        {
-            return sAcceleratorsEnabled;
-        }
-
+        /// <summary>The stand-in host runs with a user to answer it.</summary>
         public static bool IsQuietMode()
         {
-            return QuietMode;
+            return false;
         }
 
+        /// <summary>The stand-in host supports the ribbon.</summary>
         public static bool IsRibbonSupportEnabled()
         {
-            return RibbonSupportEnabled;
+            return true;
         }
 
         /// <summary>0 is object level; other values select a sub-object level.</summary>
@@ -223,11 +212,7 @@ namespace ManagedServices
     {
         public FileDialogFilterList(string filter)
         {
-            Filter = filter;
         }
-
-        /// <summary>The filter text, as the host's dialog reads it.</summary>
-        internal string Filter { get; private set; }
     }
 
     /// <summary>
@@ -293,87 +278,48 @@ namespace ManagedServices
     }
 
     /// <summary>
-    /// Questions about the scene selection.
+    /// Questions about the scene selection. The stand-in scene holds no poly objects or
+    /// modifiers, so both answers are no.
     /// </summary>
     public static class SceneUtilities
     {
-        /// <summary>Stand-in only: whether the selection is one editable poly object.</summary>
-        public static bool SingleEditablePolyObjectSelected { get; set; }
-
-        /// <summary>Stand-in only: whether the selection is one object whose current modifier is an Edit Poly modifier.</summary>
-        public static bool SingleEditPolyModifierSelected { get; set; }
-
         public static bool IsSingleEditablePolyObjectSelected()
         {
-            return SingleEditablePolyObjectSelected;
+            return false;
         }
 
         public static bool IsSingleEditPolyModifierSelected()
         {
-            return SingleEditPolyModifierSelected;
+            return false;
         }
     }
 
     /// <summary>
-    /// The host's script engine; the stand-in counts the calls.
+    /// The host's script engine (host effects; none here).
     /// </summary>
     public static class MaxscriptSDK
     {
-        private static int sDisableCount;
-        private static int sEnableCount;
-        private static int sCompileCount;
-
-        /// <summary>Stand-in only: number of DisableMacroEntryCompiles calls so far.</summary>
-        public static int DisableMacroEntryCompilesCount
-        {
-            get { return sDisableCount; }
-        }
-
-        /// <summary>Stand-in only: number of EnableMacroEntryCompiles calls so far.</summary>
-        public static int EnableMacroEntryCompilesCount
-        {
-            get { return sEnableCount; }
-        }
-
-        /// <summary>Stand-in only: number of CompileUsedMacroEntries calls so far.</summary>
-        public static int CompileUsedMacroEntriesCount
-        {
-            get { return sCompileCount; }
-        }
-
         public static void DisableMacroEntryCompiles()
         {
-            Interlocked.Increment(ref sDisableCount);
         }
 
         public static void EnableMacroEntryCompiles()
         {
-            Interlocked.Increment(ref sEnableCount);
         }
 
         public static void CompileUsedMacroEntries()
         {
-            Interlocked.Increment(ref sCompileCount);
         }
     }
 
     /// <summary>
-    /// The host's UI scale.
+    /// The host's UI scale; the stand-in's is unscaled.
     /// </summary>
     public static class DPIUtilities
     {
-        private static double sUIScaleFactor = 1.0;
-
-        /// <summary>Stand-in only: the UI scale factor (1.0 is unscaled).</summary>
-        public static double UIScaleFactor
-        {
-            get { return sUIScaleFactor; }
-            set { sUIScaleFactor = value; }
-        }
-
         public static double GetUIScaleFactor()
         {
-            return sUIScaleFactor;
+            return 1.0;
         }
     }
 

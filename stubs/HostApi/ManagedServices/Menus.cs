@@ -27,7 +27,7 @@ namespace ManagedServices
         public static MenuManager Instance { get; set; }
 
         /// <summary>Path of the menu file in use; may be null or empty.</summary>
-        public string MenuFile { get; set; }
+        public string MenuFile { get; private set; }
 
         public Menu GetMainMenu()
         {
@@ -82,7 +82,6 @@ namespace ManagedServices
         public MenuItem()
         {
             NativePointer = NativeHandles.Next();
-            MenuItemExtensions.Register(this);
         }
 
         public IntPtr NativePointer { get; private set; }
@@ -90,7 +89,7 @@ namespace ManagedServices
         public string Title { get; set; }
 
         /// <summary>Whether Title is shown instead of the action's description.</summary>
-        public bool UseCustomTitle { get; set; }
+        public bool UseCustomTitle { get; private set; }
 
         public bool IsSeparator { get; set; }
 
@@ -100,11 +99,8 @@ namespace ManagedServices
         /// <summary>The action the item runs, or null.</summary>
         public MaxActionItem ActionItem { get; set; }
 
-        /// <summary>The item's own icon, or null.</summary>
-        public MaxIcon Icon { get; set; }
-
-        /// <summary>Stand-in settable: the icon path MenuItemExtensions.GetIconPath returns.</summary>
-        public string IconPath { get; set; }
+        /// <summary>The item's own icon; the stand-in's items have none.</summary>
+        public MaxIcon Icon { get; private set; }
     }
 
     /// <summary>
@@ -112,31 +108,13 @@ namespace ManagedServices
     /// </summary>
     public static class MenuItemExtensions
     {
-        private static readonly Dictionary<IntPtr, WeakReference> sItems = new Dictionary<IntPtr, WeakReference>();
-
         /// <summary>
         /// The icon path of the menu item with this handle (relative to the UI theme folder), or
-        /// null when it has none or the handle is unknown.
+        /// null when it has none, as the stand-in's items do.
         /// </summary>
         public static string GetIconPath(IntPtr menuItem)
         {
-            WeakReference reference;
-            lock (sItems)
-            {
-                if (!sItems.TryGetValue(menuItem, out reference))
-                    return null;
-            }
-
-            MenuItem item = reference.Target as MenuItem;
-            return item != null ? item.IconPath : null;
-        }
-
-        internal static void Register(MenuItem item)
-        {
-            lock (sItems)
-            {
-                sItems[item.NativePointer] = new WeakReference(item);
-            }
+            return null;
         }
     }
 

@@ -45,15 +45,6 @@ namespace ManagedServices.Workspaces
         }
 
         /// <summary>
-        /// Stand-in only: identifier of the host's active workspace (null when there is none).
-        /// </summary>
-        public static string ActiveWorkspaceIdentifier
-        {
-            get { lock (sLock) { return sActiveIdentifier; } }
-            set { lock (sLock) { sActiveIdentifier = value; } }
-        }
-
-        /// <summary>
         /// Attaches the view model: gives it the save-as-new command, fills it with the host's
         /// workspaces, and makes the host follow the workspace chosen in it.
         /// </summary>
@@ -114,14 +105,22 @@ namespace ManagedServices.Workspaces
 
             WorkspaceLoaderItem current = mViewModel.CurrentActiveWorkspace;
             if (current != null)
-                ActiveWorkspaceIdentifier = current.Identifier;
+                SetActive(current.Identifier);
         }
 
         private void SaveAsNew(WorkspaceLoaderItem workspace)
         {
             AddHostWorkspace(workspace.Identifier, workspace.Name);
-            ActiveWorkspaceIdentifier = workspace.Identifier;
+            SetActive(workspace.Identifier);
             ReparseWorkspaces();
+        }
+
+        private static void SetActive(string identifier)
+        {
+            lock (sLock)
+            {
+                sActiveIdentifier = identifier;
+            }
         }
 
         /// <summary>
@@ -182,7 +181,6 @@ namespace ManagedServices.ViewportTabs
         /// <summary>The control showing the tabs.</summary>
         public FrameworkElement Control
         {
-            get { return (FrameworkElement)mControl; }
             set { mControl = value; }
         }
 
@@ -203,7 +201,7 @@ namespace ManagedServices.ViewportTabs
             if (mControl == null)
                 throw new InvalidOperationException("Control must be set before ConfigureControl.");
 
-            Viewports viewports = (Viewports)Control.DataContext;
+            Viewports viewports = (Viewports)((FrameworkElement)mControl).DataContext;
             foreach (object layout in sLayouts)
                 viewports.Views.Add(layout);
         }
