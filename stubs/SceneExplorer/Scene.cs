@@ -21,7 +21,7 @@ namespace SceneExplorer
         private static readonly List<SceneNode> sNodes = new List<SceneNode>();
         private static List<SceneNode> sSelection = new List<SceneNode>();
 
-        public static SceneNode Root
+        internal static SceneNode Root
         {
             get { return sRoot; }
         }
