@@ -100,6 +100,22 @@ namespace MaxWpfContent.Tests
             Assert.Same(own, inner.ExplorerAtExecute);
         }
 
+        [Fact]
+        public void SelectInSceneAndPullSelectionMoveTheSelectionBetweenTreeAndScene()
+        {
+            SceneNode[] nodes = SceneTree.Fill("Box001", "Box002");
+            var tree = SceneTree.Show(new ExplorerTreeList());
+            var commands = new SceneExplorerCommands { Explorer = tree };
+            tree.SetSelectedNodes(new List<TraversalNode> { nodes[1] });
+
+            commands.SelectInScene.Execute(null);
+            Assert.Equal(new[] { nodes[1] }, Scene.Selection);
+
+            Scene.Select(new[] { nodes[0] });
+            commands.PullSelection.Execute(null);
+            Assert.Equal(new TraversalNode[] { nodes[0] }, tree.GetSelectedNodes());
+        }
+
         /// <summary>
         /// Each ExplorerCommand property must hold the explorer and be valid through it (a
         /// stand-in command is valid once it has an explorer).
