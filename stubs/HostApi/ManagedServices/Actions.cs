@@ -133,8 +133,8 @@ namespace ManagedServices
 
         public string CategoryText { get; private set; }
 
-        /// <summary>Stand-in settable: the keyboard shortcut shown for the item.</summary>
-        public string ShortcutString { get; set; }
+        /// <summary>The keyboard shortcut shown for the item; the stand-in's items have none.</summary>
+        public string ShortcutString { get; private set; }
 
         /// <summary>The icon from the host's image lists; null in the stand-in.</summary>
         public MaxIcon Icon { get; private set; }
