@@ -106,6 +106,8 @@ namespace Autodesk.Windows
         /// <summary>Raised when AutoHideMode changes.</summary>
         public event EventHandler AutoHideModeChanged;
 
+        // Marked so that XamlWriter writes this getter-only collection.
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public ObservableCollection<RibbonTab> Tabs
         {
             get { return mTabs; }
@@ -164,6 +166,8 @@ namespace Autodesk.Windows
         /// <summary>Unique identifier of the tab.</summary>
         public string UID { get; set; }
 
+        // Marked so that XamlWriter writes this getter-only collection.
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public ObservableCollection<RibbonPanel> Panels
         {
             get { return mPanels; }
