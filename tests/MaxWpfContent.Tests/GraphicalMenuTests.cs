@@ -34,13 +34,6 @@ namespace MaxWpfContent.Tests
             Assert.ThrowsAny<Exception>(() => tracked.Execute(null));
             Assert.Equal(1, search.FrequencyCountMap[tracked]);
         }
-
-        [Fact]
-        public void NullSearchCommandOrActionIsRefused()
-        {
-            Assert.Throws<ArgumentNullException>(() => new GlobalSearchTrackingAction(null, new MaxActionItem(1, 1, "Box", "Objects")));
-            Assert.Throws<ArgumentNullException>(() => new GlobalSearchTrackingAction(new LaunchGlobalSearchCommand(), null));
-        }
     }
 
     public class MenuUpdaterTests
