@@ -12,7 +12,7 @@ namespace SceneExplorer
 {
     /// <summary>
     /// The host's scene, which a run fills: a root, the nodes under it (each added after its
-    /// parent) and the selected nodes. Changing the selection raises SceneSelectionChanged, as
+    /// parent), the named selection sets and the selected nodes. Changing the selection raises SceneSelectionChanged, as
     /// the host does.
     /// </summary>
     public static class Scene
@@ -20,6 +20,7 @@ namespace SceneExplorer
         private static readonly SceneNode sRoot = new SceneNode("Scene Root", null, null);
         private static readonly List<SceneNode> sNodes = new List<SceneNode>();
         private static List<SceneNode> sSelection = new List<SceneNode>();
+        private static readonly List<KeyValuePair<string, List<SceneNode>>> sSelectionSets = new List<KeyValuePair<string, List<SceneNode>>>();
 
         internal static SceneNode Root
         {
@@ -46,6 +47,19 @@ namespace SceneExplorer
             return node;
         }
 
+        internal static IEnumerable<KeyValuePair<string, List<SceneNode>>> SelectionSets
+        {
+            get { return sSelectionSets.ToList(); }
+        }
+
+        /// <summary>
+        /// Adds a named selection set holding the given nodes.
+        /// </summary>
+        public static void AddSelectionSet(string name, IEnumerable<SceneNode> members)
+        {
+            sSelectionSets.Add(new KeyValuePair<string, List<SceneNode>>(name, members.ToList()));
+        }
+
         public static void Select(IEnumerable<TraversalNode> nodes)
         {
             sSelection = nodes.OfType<SceneNode>().Distinct().ToList();
@@ -53,11 +67,12 @@ namespace SceneExplorer
         }
 
         /// <summary>
-        /// Leaves only the root, with nothing selected.
+        /// Leaves only the root, with nothing selected and no selection sets.
         /// </summary>
         public static void Clear()
         {
             sNodes.Clear();
+            sSelectionSets.Clear();
             sSelection.Clear();
         }
     }
@@ -381,21 +396,39 @@ namespace SceneExplorer
     }
 
     /// <summary>
-    /// A filter that keeps only the members of a named selection set of the scene; the stand-in
-    /// scene has no selection sets, so no node is a member.
+    /// A named selection set of the scene, as a filter that keeps only its members. It shows
+    /// its name.
     /// </summary>
     public class NamedSelectionSetFilterItem : FilterItem
     {
+        private readonly string mName;
+        private readonly List<SceneNode> mMembers;
+
+        internal NamedSelectionSetFilterItem(string name, List<SceneNode> members)
+        {
+            mName = name;
+            mMembers = members;
+        }
+
         public override bool Filter(TraversalNode node)
         {
-            return true;
+            return !mMembers.Contains(node);
+        }
+
+        public override string ToString()
+        {
+            return mName;
         }
     }
 
     /// <summary>
-    /// The named selection sets of the scene; the stand-in scene has none.
+    /// The named selection sets of the scene, one item per set.
     /// </summary>
     public class NamedSelectionSetFilterItemList : ObservableCollection<NamedSelectionSetFilterItem>
     {
+        public NamedSelectionSetFilterItemList()
+            : base(Scene.SelectionSets.Select(set => new NamedSelectionSetFilterItem(set.Key, set.Value)))
+        {
+        }
     }
 }
