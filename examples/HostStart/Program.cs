@@ -10,7 +10,6 @@ using ManagedServices.ViewportTabs;
 using ManagedServices.Workspaces;
 using SceneExplorer;
 using UiViewModels.Actions;
-using UiViewModels.Actions.DockStates;
 
 namespace HostStart
 {
@@ -21,16 +20,18 @@ namespace HostStart
         // Registered actions: the action and its item in the host's action table.
         static readonly List<KeyValuePair<ICuiAction, MaxActionItem>> sRegistered = new List<KeyValuePair<ICuiAction, MaxActionItem>>();
 
-        // Usage: HostStart <root folder> [<internal action text> [<parameter>]]
+        // Usage: HostStart <root folder> [<internal action text or action text> [<parameter>]]
         [STAThread]
         static int Main(string[] args)
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: HostStart <root folder> [<internal action text> [<parameter>]]");
+                Console.Error.WriteLine("usage: HostStart <root folder> [<internal action text or action text> [<parameter>]]");
                 return 2;
             }
             PathSDK.Root = args[0];
+            // One application for the whole run; it ends as its last window closes.
+            Application application = new Application();
             SeedHostState();
 
             // Load the plug-in, hand its action items to the host's action table, then finish
@@ -43,19 +44,36 @@ namespace HostStart
             MaxNotificationListener.Raise(MaxNotificationCodes.MaxStartup);
 
             foreach (ICuiAction action in sRegistered.Select(r => r.Key))
-                Console.WriteLine(action.InternalCategory + "\t" + action.InternalActionText);
+                Console.WriteLine(action.InternalCategory + "\t" + action.InternalActionText + "\t" + action.ActionText);
 
-            // Run the chosen action, or dock its content in a window; shut down as the host does.
-            ICuiAction chosen = args.Length > 1 ? sRegistered.Select(r => r.Key).First(a => a.InternalActionText == args[1]) : null;
-            if (chosen is ICuiDockableContent)
+            // The chosen action: the one an action text names, else the one with that internal text.
+            ICuiAction chosen = args.Length < 2 ? null : sRegistered.Select(r => r.Key).FirstOrDefault(a => a.ActionText == args[1])
+                ?? sRegistered.Select(r => r.Key).First(a => a.InternalActionText == args[1]);
+
+            // As the host brings back the ribbon it showed last, the ribbon is shown first; then
+            // the chosen action runs in the dispatcher (a dockable one through its item, which
+            // shows its content). Shutdown is raised while the last window is closing, so its
+            // content is still shown.
+            EventManager.RegisterClassHandler(typeof(Window), FrameworkElement.LoadedEvent, new RoutedEventHandler((sender, e) =>
+                ((Window)sender).Closing += (window, closing) =>
+                {
+                    if (application.Windows.Count == 1)
+                        Shutdown();
+                }));
+            application.Startup += (sender, e) =>
             {
-                ShowDocked((ICuiDockableContent)chosen);
-                return 0;
-            }
-            if (chosen != null)
-                ((ICommand)chosen).Execute(args.Length > 2 ? args[2] : null);
-            Shutdown();
-            return 0;
+                MaxWpfContent.ShowHideRibbonCommand.GetInstanceOfAction().Execute(null);
+                if (chosen is ICuiDockableContent)
+                    sRegistered.First(r => r.Key == chosen).Value.Execute();
+                else if (chosen != null)
+                    ((ICommand)chosen).Execute(args.Length > 2 ? args[2] : null);
+                if (application.Windows.Count == 0)
+                {
+                    Shutdown();
+                    application.Shutdown();
+                }
+            };
+            return application.Run();
         }
 
         // The host's state that the jobs compute from.
@@ -69,16 +87,18 @@ namespace HostStart
             ViewportSynch.Layouts.Add("Single View");
             ViewportSynch.Layouts.Add("Four Views");
 
-            // The scene: a group of two boxes, one of them selected, and a sphere.
+            // The scene: a group of two boxes, one of them selected, and a sphere; a selection set
+            // "Boxes" holds the two boxes.
             SceneNode group = Scene.AddNode("Group001", RegisteredObjectType.Helper, null);
-            SceneNode box = Scene.AddNode("Box001", RegisteredObjectType.Geometry, group);
-            Scene.AddNode("Box002", RegisteredObjectType.Geometry, group);
+            SceneNode box001 = Scene.AddNode("Box001", RegisteredObjectType.Geometry, group);
+            SceneNode box002 = Scene.AddNode("Box002", RegisteredObjectType.Geometry, group);
             Scene.AddNode("Sphere001", RegisteredObjectType.Geometry, null);
-            Scene.Select(new[] { box });
+            Scene.Select(new[] { box001 });
+            Scene.AddSelectionSet("Boxes", new[] { box001, box002 });
 
             // One scene explorer view: the Name column, the menu and the find, selection and
-            // display tool bars, with editing on.
-            var view = new SceneExplorerConfiguration { Name = "Scene Explorer", MenuShown = true, EditingEnabled = true };
+            // display tool bars, with editing and selection sync on.
+            var view = new SceneExplorerConfiguration { Name = "Scene Explorer", MenuShown = true, EditingEnabled = true, SyncSelection = true };
             view.FindToolBar.Visible = view.SelectionToolBar.Visible = view.DisplayToolBar.Visible = true;
             view.VisibleColumns.Add(new ColumnConfiguration { FieldName = NameProperty.GetName(), VisibleWidth = 200 });
             ConfigurationManager.Instance.Configurations.Add(view);
@@ -115,17 +135,6 @@ namespace HostStart
         {
             MaxNotificationListener.Raise(MaxNotificationCodes.MaxShutdown);
             MaxNotificationListener.Raise(MaxInternalNotificationCodes.WriteActionsOverlayFile);
-        }
-
-        // Docks the content on the first side it allows and runs the dispatcher until the window
-        // closes; shutdown is raised while the content is still alive.
-        static void ShowDocked(ICuiDockableContent dockable)
-        {
-            object content = dockable.CreateDockableContent();
-            dockable.SetContentDockMode(content, new[] { Dock.Top, Dock.Left, Dock.Right, Dock.Bottom }.First(d => dockable.DockingModes.HasFlag(d)));
-            Window window = new Window { Title = dockable.WindowTitle, Content = content };
-            window.Closing += (sender, e) => Shutdown();
-            new Application().Run(window);
         }
 
         // Every concrete ICuiAction type (from GetInstanceOfAction, else its parameterless

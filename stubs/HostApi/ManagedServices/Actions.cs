@@ -2,9 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using UiViewModels.Actions;
+using UiViewModels.Actions.DockStates;
 
 namespace ManagedServices
 {
@@ -211,8 +213,8 @@ namespace ManagedServices
             public string Name;
             public uint Id;
             public readonly List<MaxActionItem> Items = new List<MaxActionItem>();
-            // Internal category and internal text of each action registered by RegisterCuiAction.
-            public readonly HashSet<Tuple<string, string>> ActionIdentities = new HashSet<Tuple<string, string>>();
+            // Internal category, internal text and action text of each action registered by RegisterCuiAction.
+            public readonly HashSet<Tuple<string, string, string>> ActionIdentities = new HashSet<Tuple<string, string, string>>();
         }
 
         private static readonly object sLock = new object();
@@ -258,9 +260,9 @@ namespace ManagedServices
         /// string) matches) and the next free id of the table. A command action runs its
         /// Execute(null) when enabled, is enabled by CanExecute(null) and checked by IsChecked
         /// (for CuiActionCommandAdapter). A dockable content action toggles whether the host
-        /// shows it: showing calls CreateDockableContent, and IsChecked reports the shown state.
-        /// As a host's action table, a context holds one action per internal category and
-        /// internal text: a second one is refused with an ArgumentException.
+        /// shows it (see DockedContentWindows), and IsChecked reports the shown state.
+        /// As a host's action table, a context holds one action per internal category,
+        /// internal text and action text: a second one is refused with an ArgumentException.
         /// </summary>
         public static MaxActionItem RegisterCuiAction(uint contextId, ICuiAction action)
         {
@@ -291,21 +293,15 @@ namespace ManagedServices
             }
             else if (dockable != null)
             {
-                bool shown = false;
-                execute = () =>
-                {
-                    shown = !shown;
-                    if (shown)
-                        dockable.CreateDockableContent();
-                };
-                isChecked = () => shown;
+                execute = () => DockedContentWindows.Toggle(dockable);
+                isChecked = () => DockedContentWindows.IsShown(dockable);
             }
 
             lock (sLock)
             {
                 Context context = FindContext(contextId);
-                if (!context.ActionIdentities.Add(Tuple.Create(action.InternalCategory, action.InternalActionText)))
-                    throw new ArgumentException("An action with this internal category and internal text is already registered.", "action");
+                if (!context.ActionIdentities.Add(Tuple.Create(action.InternalCategory, action.InternalActionText, action.ActionText)))
+                    throw new ArgumentException("An action with this internal category, internal text and action text is already registered.", "action");
                 uint id = context.Items.Where(i => !i.IsMacro).Select(i => i.Id + 1).DefaultIfEmpty(1u).Max();
                 MaxActionItem item = new MaxActionItem(id, contextId, action.ActionText, action.Category,
                     execute, isChecked, isEnabled, isVisible);
@@ -470,6 +466,38 @@ namespace ManagedServices
             if (context == null)
                 throw new ArgumentException("No context is registered with this id.", "contextId");
             return context;
+        }
+    }
+
+    /// <summary>
+    /// The host's docked contents: showing one creates it, tells it its side (the first one its
+    /// DockingModes allows) and shows it in a window titled with its WindowTitle; hiding it, or
+    /// closing that window, ends its shown state.
+    /// </summary>
+    internal static class DockedContentWindows
+    {
+        private static readonly Dictionary<ICuiDockableContent, Window> sWindows = new Dictionary<ICuiDockableContent, Window>();
+
+        public static bool IsShown(ICuiDockableContent dockable)
+        {
+            return sWindows.ContainsKey(dockable);
+        }
+
+        public static void Toggle(ICuiDockableContent dockable)
+        {
+            Window window;
+            if (sWindows.TryGetValue(dockable, out window))
+            {
+                window.Close();
+                return;
+            }
+
+            object content = dockable.CreateDockableContent();
+            dockable.SetContentDockMode(content, new[] { Dock.Top, Dock.Left, Dock.Right, Dock.Bottom }.First(d => dockable.DockingModes.HasFlag(d)));
+            window = new Window { Title = dockable.WindowTitle, Content = content };
+            window.Closed += (sender, e) => sWindows.Remove(dockable);
+            sWindows.Add(dockable, window);
+            window.Show();
         }
     }
 }
