@@ -30,7 +30,7 @@ namespace HostStart
                 return 2;
             }
             PathSDK.Root = args[0];
-            // One application for the whole run; it ends as its last window closes.
+            // One application for the whole run; it ends as the host's main window closes.
             Application application = new Application();
             SeedHostState();
 
@@ -50,28 +50,22 @@ namespace HostStart
             ICuiAction chosen = args.Length < 2 ? null : sRegistered.Select(r => r.Key).FirstOrDefault(a => a.ActionText == args[1])
                 ?? sRegistered.Select(r => r.Key).First(a => a.InternalActionText == args[1]);
 
-            // As the host brings back the ribbon it showed last, the ribbon is shown first; then
-            // the chosen action runs in the dispatcher (a dockable one through its item, which
-            // shows its content). Shutdown is raised while the last window is closing, so its
-            // content is still shown.
-            EventManager.RegisterClassHandler(typeof(Window), FrameworkElement.LoadedEvent, new RoutedEventHandler((sender, e) =>
-                ((Window)sender).Closing += (window, closing) =>
-                {
-                    if (application.Windows.Count == 1)
-                        Shutdown();
-                }));
+            // The host's main window comes first, and the run goes on until it is closed; while
+            // it is closing, shutdown is raised, so the ribbon and each shown content are still
+            // there. As the host brings back the ribbon it showed last, the ribbon is shown next;
+            // then the chosen action runs (a dockable one through its item, which shows its content).
+            application.ShutdownMode = ShutdownMode.OnMainWindowClose;
             application.Startup += (sender, e) =>
             {
+                Window host = new Window { Title = "Host" };
+                application.MainWindow = host;
+                host.Closing += (window, closing) => Shutdown();
+                host.Show();
                 MaxWpfContent.ShowHideRibbonCommand.GetInstanceOfAction().Execute(null);
                 if (chosen is ICuiDockableContent)
                     sRegistered.First(r => r.Key == chosen).Value.Execute();
                 else if (chosen != null)
                     ((ICommand)chosen).Execute(args.Length > 2 ? args[2] : null);
-                if (application.Windows.Count == 0)
-                {
-                    Shutdown();
-                    application.Shutdown();
-                }
             };
             return application.Run();
         }
