@@ -60,8 +60,10 @@ namespace MaxWpfContent
         {
             MaxRibbonControl ribbon = null;
 
-            // The action is enabled only while its tab exists in a fully set-up ribbon.
-            return FindTab(out ribbon) != null;
+            // The action is enabled while its tab exists in a fully set-up ribbon, and while the
+            // ribbon is not shown but can be loaded, since Execute loads it first.
+            return FindTab(out ribbon) != null
+                || ((ribbon == null || ribbon.HostUserControl == null) && MaxRibbonUserControlBuilder.GetInstanceOfAction() != null);
         }
 
         /// <summary>

@@ -277,7 +277,7 @@ namespace MaxWpfContent
                                            {
                                                MacroName = e.Attribute("MacroName").Value,
                                                MacroCategory = e.Attribute("MacroCategory").Value,
-                                               TooltipKey = e.Attribute("TooltipKey").Value,
+                                               TooltipKey = e.Attribute("TooltipKey") != null ? e.Attribute("TooltipKey").Value : string.Empty,
                                                IconName = e.Attribute("IconName") != null ? e.Attribute("IconName").Value : null,
                                                MetaData = e.Attribute("MetaData"),
                                            };

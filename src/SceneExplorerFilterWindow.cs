@@ -89,13 +89,13 @@ namespace MaxWpfContent
         /// </summary>
         public void InitializeFilterModel()
         {
-            // A null model is skipped here, but AddEnableHandlers is still called with it and
-            // walks its FilterList.
+            // A null model is skipped.
             if (FilterModel != null && FilterModel.FilterList.Count == 0)
             {
                 FilterModel.AddFilter(CreateDefaultCondition());
             }
-            AddEnableHandlers(FilterModel);
+            if (FilterModel != null)
+                AddEnableHandlers(FilterModel);
         }
 
 
@@ -106,7 +106,8 @@ namespace MaxWpfContent
         
         private void HandleUnloaded(object sender, EventArgs e)
         {
-            RemoveEnableHandlers(FilterModel);
+            if (FilterModel != null)
+                RemoveEnableHandlers(FilterModel);
         }
 
         private void HandleRemoveConditionExecuted(object sender, ExecutedRoutedEventArgs e)

@@ -166,47 +166,53 @@ namespace MaxWpfContent.GraphicalMenus
             // Plain increment, not atomic. It is only a running total and no logic reads it.
             sNumThreadsStarted++;
             var keepGoing = true;
-            while (keepGoing)
+            try
             {
-                Pair<Uri, ToolbarItem> iconPair;
-                if (sLoadIconQueue.TryDequeue(out iconPair))
+                while (keepGoing)
                 {
-                    BitmapSource loadedBitmap;
-                    // Paths prefixed with ":/" by CheckAndSetImageSourceOnToolbarItem go through
-                    // the Qt resource loader. Everything else is a file on disk.
-                    if (iconPair.First.ToString().StartsWith(":/"))
+                    Pair<Uri, ToolbarItem> iconPair;
+                    if (sLoadIconQueue.TryDequeue(out iconPair))
                     {
-                        loadedBitmap = MaxActionItemResolver.LoadImageFromQtResource(iconPair.First.ToString());
+                        BitmapSource loadedBitmap;
+                        // Paths prefixed with ":/" by CheckAndSetImageSourceOnToolbarItem go through
+                        // the Qt resource loader. Everything else is a file on disk.
+                        if (iconPair.First.ToString().StartsWith(":/"))
+                        {
+                            loadedBitmap = MaxActionItemResolver.LoadImageFromQtResource(iconPair.First.ToString());
+                        }
+                        else
+                        {
+                            // ok, we can run this in threads.
+                            loadedBitmap = LoadBitmapIcon(iconPair.First);
+                        }
+                        // ToolbarItem belongs to the thread that queued it, so the image is set
+                        // through that thread's dispatcher. Background priority lets input and
+                        // rendering run first.
+                        currentDispatcher.BeginInvoke(DispatcherPriority.Background,
+                            new System.Action(() => { iconPair.Second.Image = loadedBitmap; }));
                     }
                     else
                     {
-                        // ok, we can run this in threads.
-                        loadedBitmap = LoadBitmapIcon(iconPair.First);
-                    }
-                    // ToolbarItem belongs to the thread that queued it, so the image is set
-                    // through that thread's dispatcher. Background priority lets input and
-                    // rendering run first.
-                    currentDispatcher.BeginInvoke(DispatcherPriority.Background,
-                        new System.Action(() => { iconPair.Second.Image = loadedBitmap; }));
-                }
-                else
-                {
-                    if (sHaltWhenEmpty)
-                    {
-                        keepGoing = false;
-                    }
-                    else
-                    {
-                        // if the queue is empty wait a tiny bit. The TryDequeue is actually quite fast, so we'll hit it pretty hard
-                        // if we don't have a longer sleep
-                        System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(10));
+                        if (sHaltWhenEmpty)
+                        {
+                            keepGoing = false;
+                        }
+                        else
+                        {
+                            // if the queue is empty wait a tiny bit. The TryDequeue is actually quite fast, so we'll hit it pretty hard
+                            // if we don't have a longer sleep
+                            System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(10));
+                        }
                     }
                 }
             }
-            // Decremented only when the loop ends, so the start check in
-            // CheckAndSetImageSourceOnToolbarItem sees this worker as running until it has
-            // stopped.
-            System.Threading.Interlocked.Decrement(ref sThreadsRunning);
+            finally
+            {
+                // Decremented when the loop ends or a load throws, so the start check in
+                // CheckAndSetImageSourceOnToolbarItem sees this worker as running until it has
+                // stopped.
+                System.Threading.Interlocked.Decrement(ref sThreadsRunning);
+            }
         }
 
         /// <summary>
@@ -330,7 +336,10 @@ namespace MaxWpfContent.GraphicalMenus
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.CloseInput = true;
-                ToolTipDictionary = XamlReader.Load(XmlReader.Create(TooltipDictionaryUri.AbsoluteUri, settings)) as ResourceDictionary;
+                using (XmlReader reader = XmlReader.Create(TooltipDictionaryUri.AbsoluteUri, settings))
+                {
+                    ToolTipDictionary = XamlReader.Load(reader) as ResourceDictionary;
+                }
             }
             catch (Exception)
             {

@@ -77,8 +77,7 @@ namespace MaxWpfContent.GraphicalMenus
         {
             _workSpaceChangeLevel--;
             // The menu is rebuilt and its layout reloaded only when the last nested switch ends
-            // and the bar is showing. If the bar is hidden, EndWorkspaceSwitch is not called here
-            // either.
+            // and the bar is showing. The switch ends with the last nested one either way.
             if (_workSpaceChangeLevel == 0 && MainToolbarControl != null && MainToolbarControl.IsVisible)
             {
                 // Runs the pending actions post-process now so the rebuilt menu can resolve its
@@ -101,8 +100,9 @@ namespace MaxWpfContent.GraphicalMenus
                 {
                     LoadMenuSettingsFromXML();
                 }
-                GraphicalMenuBuilder.EndWorkspaceSwitch();
             }
+            if (_workSpaceChangeLevel == 0)
+                GraphicalMenuBuilder.EndWorkspaceSwitch();
         }
         
         /// <summary>
@@ -832,6 +832,9 @@ namespace MaxWpfContent.GraphicalMenus
         [DllImport("comctl32.dll", EntryPoint = "ImageList_GetIcon", CharSet = CharSet.Auto)]
         private static extern IntPtr ImageList_GetIcon(IntPtr himl, int i, [MarshalAs(UnmanagedType.U4)] int flags);
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         private static void ExtractMaxIcon(MenuItem menuItem, ActionContainer.ToolbarItem item)
         {
             MaxIcon icon = menuItem.Icon;
@@ -861,6 +864,8 @@ namespace MaxWpfContent.GraphicalMenus
                 // gets its own bitmap that can be used on any thread.
                 MemoryStream iconStream = new MemoryStream();
                 managedIcon.Save(iconStream);
+                // The handle ImageList_GetIcon made is not owned by managedIcon.
+                DestroyIcon(hIcon);
                 iconStream.Position = 0;
                 BitmapImage bitmapConvert = new BitmapImage();
                 bitmapConvert.BeginInit();
@@ -904,6 +909,7 @@ namespace MaxWpfContent.GraphicalMenus
                     var managedIcon = System.Drawing.Icon.FromHandle(hIcon);
                     MemoryStream iconStream = new MemoryStream();
                     managedIcon.Save(iconStream);
+                    DestroyIcon(hIcon);
                     iconStream.Position = 0;
                     BitmapImage bitmapConvert = new BitmapImage();
                     bitmapConvert.BeginInit();

@@ -41,8 +41,9 @@ namespace MaxWpfContent.RibbonIconCommands
         public override void Execute(object parameter)
         {
             // One row per action: description, category, then the 16-pixel and 32-pixel icon
-            // filenames.
-            const string spreadSheetFormat = "{0},{1},{2},{3}";
+            // filenames. The texts are quoted, with their quotes doubled, so a comma in them
+            // stays in its column.
+            const string spreadSheetFormat = "\"{0}\",\"{1}\",{2},{3}";
 
             // Written to the UI write folder. An existing complete_icon.csv is overwritten on each
             // run.
@@ -60,8 +61,8 @@ namespace MaxWpfContent.RibbonIconCommands
                             // Size 16 fills the Standard Icon Name column and size 32 fills the
                             // Large Icon Name column.
                             writer.WriteLine(string.Format(spreadSheetFormat,
-                                action.DescriptionText,
-                                action.CategoryText,
+                                action.DescriptionText.Replace("\"", "\"\""),
+                                action.CategoryText.Replace("\"", "\"\""),
                                 MaxActionItemResolver.GetActionIconFilename(action, 16),
                                 MaxActionItemResolver.GetActionIconFilename(action, 32)));
                         }

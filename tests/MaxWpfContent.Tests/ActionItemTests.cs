@@ -67,9 +67,9 @@ namespace MaxWpfContent.Tests
             Assert.Equal(new[]
             {
                 "Action,Category,Standard Icon Name,Large Icon Name",
-                "Box,Objects,box_16,box_32",
-                "Teapot,Macros,,",
-                "Filter,Track,,",
+                "\"Box\",\"Objects\",box_16,box_32",
+                "\"Teapot\",\"Macros\",,",
+                "\"Filter\",\"Track\",,",
             }, rows);
         }
     }
